@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Procure.Models
+{
+    public class GLSumTabViewModel
+    {
+        public GLSumTabViewModel()
+        {}
+
+        public string ItemName { get; set; }
+        public List<GLSumItemViewModel> GLItems { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Procure.Models
+{
+    public class UserProfileResult : BaseModel
+    {
+        public bool Success { get; set; }
+    }
+}

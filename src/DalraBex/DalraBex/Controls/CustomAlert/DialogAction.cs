@@ -1,0 +1,11 @@
+namespace Procure.Controls.CustomDialogs.Core
+{
+    public enum DialogAction
+    {
+        Ok,
+        Yes,
+        No,
+        TryAgain,
+        Cancel
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Procure.Requests
+{
+    public interface IRequest
+    {
+        Dictionary<string, string> ToDictionary();
+    }
+}

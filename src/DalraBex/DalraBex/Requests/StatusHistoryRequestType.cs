@@ -1,0 +1,10 @@
+namespace Procure.Requests
+{
+    public enum StausHistoryRequestType
+    {
+        Order,
+        OrderDetail,
+        Invoice,
+        InvoiceDetail
+    }
+}

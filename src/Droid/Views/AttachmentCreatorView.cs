@@ -1,0 +1,194 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Procure.Views;
+using Xamarin.Forms;
+using System.Linq;
+using System.Collections.Generic;
+using Plugin.Media.Abstractions;
+
+namespace Procure
+{
+    public class AttachmentCreatorView : ProcureContentPage
+    {
+        StackLayout MainStack { get; set; }
+        PlaceHolderView PlaceHolder { get; set; }
+        String FileName { get; set; }
+        MediaFile SelectedMediaFile { get; set; }
+        long SourceID { get; set; }
+        AttachmentsType Type { get; set; }
+        List<AttachmentResult> Attachments { get; set; }
+        Action OnClose { get; set; }
+
+        public AttachmentCreatorView(MediaFile file, AttachmentsType type, long sourceID, List<AttachmentResult> attachments, Action onClose)
+        {
+            Title = "Create attachment";
+            Type = type;
+            OnClose = onClose;
+            SourceID = sourceID;
+            SelectedMediaFile = file;
+            Attachments = attachments;
+
+            PlaceHolder = new PlaceHolderView(PlaceHolderView.PlaceHolderType.View_Attachment);
+
+            Content = BuildLayout(SelectedMediaFile);
+        }
+
+
+        public async void SaveMedia(MediaFile file = null,string nameOfFile = "")
+        {
+            var createFileReq = new MultipartFormDataContent();
+            createFileReq.Add(new StreamContent(file.GetStream()), "file", file.Path);
+            createFileReq.Headers.Add("AccessToken", Cache.Instance.AccessToken);
+            createFileReq.Headers.Add("SourceID", SourceID.ToString());
+            createFileReq.Headers.Add("SourceType", ((int)Type).ToString());
+            createFileReq.Headers.Add("FileName", nameOfFile);
+
+            HttpClient clientOfFile = new HttpClient { BaseAddress = new Uri("http://203.0.113.10:88/api/") };
+            var requestOfFile = await clientOfFile.PostAsync("FileUpload", createFileReq);
+            var IdOfFile = await requestOfFile.Content.ReadAsStringAsync();
+
+            if (!string.IsNullOrEmpty(IdOfFile))
+            {
+                List<string> answersFromServer = IdOfFile.Replace("\"", "").Split('_').ToList();
+
+                if (answersFromServer.Count > 0)
+                {
+                    var ResultOfAtachment = Convert.ToInt64(answersFromServer.FirstOrDefault());
+                    var result = answersFromServer.LastOrDefault();
+
+                    if (ResultOfAtachment > 0 && result.ToLower() == "success")
+                    {
+                        AttachmentResult attachmentResult = new AttachmentResult()
+                        {
+                            ID = ResultOfAtachment,
+                            Name = Path.GetFileName(file.Path)
+                        };
+                        switch (Type){
+                            case AttachmentsType.OfflineInvoice:
+                                attachmentResult.OffLineInvoiceID = SourceID;
+                                break;
+                            case AttachmentsType.Cart:
+                                attachmentResult.CartID = SourceID;
+                                break;
+                            case AttachmentsType.Invoice:
+                                attachmentResult.InvoiceID = SourceID;
+                                break;
+                            case AttachmentsType.OfflineOrder:
+                                attachmentResult.OffLineOrderID = SourceID;
+                                break;
+                            case AttachmentsType.Order:
+                                attachmentResult.OrderID = SourceID;
+                                break;
+                            default:
+                                break;
+                        }
+
+
+                        Attachments.Add(attachmentResult);
+
+                        OnClose();
+                    }
+                }
+            }
+
+        }
+
+        StackLayout BuildLayout(MediaFile file)
+        {
+            var nameEntry = new Entry
+            {
+                Placeholder = "invoice",
+                Text = "invoice",
+                BackgroundColor = UIStyles.AlternateRow,
+                TextColor = UIStyles.Blue,
+                HeightRequest = 36,
+                WidthRequest = (StaticInfo.ScreenWidth * 3 / 4) - 10
+            };
+
+            var saveButton = new Button
+            {
+                Text = "Attach",
+                TextColor = Color.White,
+                Font = UIStyles.DefaultBoldText,
+                BackgroundColor = UIStyles.Blue,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                WidthRequest = (StaticInfo.ScreenWidth / 4) - 10,
+                HeightRequest = 40,
+                CornerRadius = 0,
+                BorderColor = Color.Transparent,
+                BorderWidth = 1
+            };
+          
+            saveButton.Clicked += (sender, e) =>
+            {
+
+                ShowLoading("", () =>
+                {
+
+                  Device.BeginInvokeOnMainThread(() =>
+                    {
+                        SaveMedia(file, nameEntry.Text);
+
+                        HideLoading();
+
+                        App.CurrentPage.Navigation.PopAsync();
+                    });
+
+                });
+            };
+          
+
+            StackLayout leftSideStackLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                VerticalOptions = LayoutOptions.StartAndExpand,
+                Spacing = 5,
+                Padding = new Thickness(2, 2, 2, 2),
+
+                Children = {
+                    new BorderedView<Entry>(nameEntry,2,2,UIStyles.Blue),
+                    saveButton
+                    }
+            };
+
+
+            StackLayout AllStackView = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Spacing = 1.2,
+                Children = {
+                    leftSideStackLayout,
+                    GetSpecificView(file.GetStream())
+                    } 
+            };
+            return AllStackView;
+
+        }
+
+
+        ScrollView GetSpecificView(Stream streamOfFile)
+        {
+            var stackLayout = new StackLayout
+            {
+                Children = {
+                    new Image
+                    {
+                        Source = ImageSource.FromStream(() => streamOfFile),
+                        WidthRequest = StaticInfo.ScreenWidth,
+                        Aspect = Aspect.AspectFit
+                    },
+                  }
+            };
+
+            ScrollView scrollView = new ScrollView()
+            {
+                HeightRequest = (StaticInfo.ScreenHeight - 100),
+                Content = stackLayout
+            };
+
+            return scrollView;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Procure
+{
+    public interface ICanDeepCopy<T>
+    {
+        void DeepCopy(T objectToCopy);
+
+    }
+}

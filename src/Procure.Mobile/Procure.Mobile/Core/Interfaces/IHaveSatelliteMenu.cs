@@ -1,0 +1,11 @@
+namespace Procure
+{
+    public interface IHaveSatelliteMenu
+    {
+        void OnSetelliteMenuSelect(ContextMenuItem selectedItem);
+
+        void InitSatelliteMenu();
+
+        void RemoveSatelliteMenu();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Procure
+{
+    public interface IOpenCamera
+    {
+        object Open();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Procure
+{
+    public interface IOpenFile
+    {
+        void Open(string filePath, string name);
+    }
+}

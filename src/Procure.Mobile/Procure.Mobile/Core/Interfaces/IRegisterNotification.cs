@@ -1,0 +1,7 @@
+namespace Procure
+{
+    public interface IRegisterNotification
+    {
+        void RegisterForRemoteNotifications();
+    }
+}

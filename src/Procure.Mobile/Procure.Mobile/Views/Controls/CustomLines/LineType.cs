@@ -1,0 +1,8 @@
+namespace Procure.Views
+{
+    public enum LineType
+    {
+        Horizontal,
+        Vertical
+    }
+}

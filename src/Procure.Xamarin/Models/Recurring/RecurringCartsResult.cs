@@ -1,0 +1,7 @@
+namespace Procure.Models
+{
+    public class GLCodeViewModel : MasterDbModel
+    {
+        public string HiddenCode { get; }
+    }
+}

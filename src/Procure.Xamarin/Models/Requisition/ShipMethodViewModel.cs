@@ -1,0 +1,9 @@
+namespace Procure.Models
+{
+    public class ShipMethodViewModel : MasterDbModel
+    {
+        public ShipMethodViewModel()
+        {
+        }
+    }
+}

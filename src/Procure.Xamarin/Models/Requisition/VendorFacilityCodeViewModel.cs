@@ -1,0 +1,9 @@
+namespace Procure.Models
+{
+    public class VendorFacilityCodeViewModel : MasterDbModel
+    {
+        public VendorFacilityCodeViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Procure.Models
+{
+    public class Logout 
+    {
+        public Logout() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Procure.Models
+{
+    public class FacilityResult : MasterDbModel
+    {
+        public bool IsActive { get; set; }
+    }
+}

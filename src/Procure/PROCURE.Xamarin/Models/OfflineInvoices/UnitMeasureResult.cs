@@ -1,0 +1,6 @@
+namespace Procure.Models
+{
+    public class UnitMeasureResult : MasterDbModel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Procure.Models
+{
+    public class VendorResult : MasterDbModel
+    {
+        public bool IsOffline { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Procure.Models
+{
+    public class OrderDetailResult
+    {
+        public string ApprovalText { get; set; }
+        public List<OrderDetail> OrderDetails { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Procure.Models
+{
+    public class VendorViewModel : MasterDbModel
+    {
+        public VendorViewModel()
+        {
+        }
+    }
+}

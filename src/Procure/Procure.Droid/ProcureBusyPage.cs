@@ -1,0 +1,77 @@
+using Rg.Plugins.Popup.Contracts;
+using Rg.Plugins.Popup.Pages;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Procure
+{
+    public class ProcureBusyPage : PopupPage
+    {
+        private Label runningStatusLabel;
+        private ActivityIndicator styledActivityIndicator;
+        private bool isTaskRunning;
+        IPopupNavigation PopupNavigation;
+
+        public ProcureBusyPage(IPopupNavigation popupNavigation)
+        {
+            Title = "";
+            PopupNavigation = popupNavigation;
+            runningStatusLabel = new Label
+            {
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.CenterAndExpand
+            };
+
+            styledActivityIndicator = new ActivityIndicator
+            {
+                Color = Color.Orange,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.Fill,
+                IsRunning = true
+            };
+
+            var stackLayout = new StackLayout
+            {
+                Margin = 0,
+                Children =
+                {
+                     styledActivityIndicator
+                }
+            };
+
+            this.Content = stackLayout;
+        }
+
+
+        public async Task ChangeStatusAsync(bool running)
+        {
+            isTaskRunning = running;
+
+            if (!running)
+            {
+                await PopupNavigation.PopAllAsync(true);
+            }
+        }
+
+        public void SetText(string text)
+        {
+            runningStatusLabel.Text = text;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            Device.StartTimer(TimeSpan.FromSeconds(60), () =>
+            {
+                Task.Run(async () =>
+                {
+                    await ChangeStatusAsync(false);
+                });
+
+                return false;
+            });
+        }
+    }
+}

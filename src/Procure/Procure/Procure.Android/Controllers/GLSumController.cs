@@ -1,0 +1,24 @@
+using Newtonsoft.Json;
+using Procure.Controllers;
+using Procure.Models;
+using Procure.Requests;
+
+namespace Procure
+{
+	public class GlSumController : BaseController<GLSumRequest>
+	{
+		const string apiName = "GLSum";
+
+		public GlSumController():base(apiName)
+		{
+		}
+
+		public GLSumViewModel GetResult(GLSumRequest request)
+		{
+			var response = Post(request).Result;
+			var jsonResult = response.ToString();
+			var result = JsonConvert.DeserializeObject<GLSumViewModel>(jsonResult);
+			return result;
+		}
+	}
+}

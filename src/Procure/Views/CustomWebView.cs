@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Procure
+{
+    public class CustomWebView : WebView
+    {
+		public CustomWebView()
+		{
+		}
+    }
+}
