@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Procure.Mobile;
 
 namespace Procure
 {

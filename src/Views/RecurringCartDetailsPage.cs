@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Procure.Controllers;
 using Procure.Models;
-using Procure.Page.Controls;
 using Procure.Requests;
 using Procure.ViewModels;
 using System.Collections.Generic;

@@ -34,7 +34,7 @@ namespace Procure
             });
         }
 
-        protected static StackLayout GetViewWithLabel<T>(string text, T view, LayoutOptions options) where T : View
+        protected static StackLayout GetViewWithLabel<T>(string text, T view, LayoutOptions options = default(LayoutOptions)) where T : View
         {
             view.VerticalOptions = LayoutOptions.CenterAndExpand;
             var stackLayout = new StackLayout

@@ -2,8 +2,6 @@ using System;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Procure.Models;
-using Procure.Models.XMLModels;
-using Procure.Mobile;
 using Procure.Controllers;
 using Procure.Reponses;
 using Procure.Requests;

@@ -6,7 +6,6 @@ using System.Linq;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Procure.Mobile;
 using Procure.Models;
 using Procure.Controllers;
 using Procure.Requests;

@@ -116,7 +116,7 @@ namespace Procure
             {
                 App.MasterLabel = vendorLabel;
 
-                if (e.Parameter is InvoiceDetailOfflineResult)
+                if (((TappedEventArgs)e).Parameter is InvoiceDetailOfflineResult)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -236,7 +236,7 @@ namespace Procure
             {
                 App.MasterLabel = facilityLabel;
 
-                if (e.Parameter is InvoiceDetailOfflineResult)
+                if (((TappedEventArgs)e).Parameter is InvoiceDetailOfflineResult)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
@@ -60,7 +61,7 @@ namespace Procure
             return $"{(number == 0 ? "No" : "" )}{(number > 0 ? number.ToString() : "")} {type}{(number > 1 || number == 0 ? "s" : "")}";
         }
 
-        public static T OnPlatform<T>(T ios, T android, T all)
+        public static T OnPlatform<T>(T ios, T android, T winphone)
         {
             switch (Device.RuntimePlatform)
             {
@@ -69,8 +70,25 @@ namespace Procure
                 case Device.Android:
                     return android;
                 default:
-                    return all;
+                    return winphone;
             }
+        }
+    }
+
+    public static class FORMS_UTILS
+    {
+        public const int FIVE = 5;
+        public const int TWO = 2;
+        public const int HEIGHT55 = 55;
+        public const int HEIGHT60 = 60;
+    }
+
+    public static class ObjectExtensions
+    {
+        public static T Apply<T>(this T obj, Action<T> action)
+        {
+            action(obj);
+            return obj;
         }
     }
 }

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Procure.Controllers;
-using Procure.Forms.Components;
 using Procure.Models;
 using Procure.Requests;
 using Procure.ViewModels;
 using Xamarin.Forms;
-using static Procure.Views.Util;
+using static Procure.Util;
 
 namespace Procure.Views
 {   

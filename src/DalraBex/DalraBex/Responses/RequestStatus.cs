@@ -3,6 +3,7 @@ namespace Procure.Reponses
     public enum Statuses : int
     {
         Default = 0,
+        Ok = 0,
         InvoiceTypeResult = 1,
         InvoiceDetailTypeResult = 2,
         OrderTypeResult = 3,

@@ -1,3 +1,4 @@
+using Procure.Views;
 using Xamarin.Forms;
 
 namespace Procure

@@ -62,7 +62,7 @@ namespace Procure
 			decQty.ValueChanged += (sender, e) =>
 			{
 				var binding = (sender as Stepper)?.BindingContext as OrderDetail;
-				qtyStepper.Value = binding.Quantity;
+				qtyStepper.Value = (double)binding.Quantity;
 				qtyLabel.Text = binding.Quantity.ToString();
 			};
 
@@ -93,7 +93,7 @@ namespace Procure
 			qtyLabel.SetBinding(Label.TextProperty, nameof(OrderDetail.Quantity));
 			qtyStepper.SetBinding(Stepper.ValueProperty, nameof(OrderDetail.Quantity));
 			decQty.SetBinding(Stepper.ValueProperty, nameof(OrderDetail.DecimalPart));
-			decQty.SetBinding(IsVisibleProperty, nameof(OrderDetail.IsDecimalQuantity));
+			decQty.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.IsDecimalQuantity));
 			nameLabel.SetBinding(Label.TextProperty, nameof(OrderDetail.ItemName));
 			upcLabel.SetBinding(Label.TextProperty, nameof(OrderDetail.ItemNo));
 			priceLabel.SetBinding(Label.TextProperty, nameof(OrderDetail.Price));
@@ -112,8 +112,8 @@ namespace Procure
 
 			var caretButton = new CaretButton(glButton) { IsVisible = !Cache.Instance.IsViewOnly };
 			row1.Children.Add(caretButton);
-			row1.SetBinding(IsVisibleProperty, nameof(OrderDetail.ShowGL));
-			row2.SetBinding(IsVisibleProperty, nameof(OrderDetail.IsSplitGL));
+			row1.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.ShowGL));
+			row2.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.IsSplitGL));
 			var qtyLayout = new StackLayout { Padding = new Thickness(0, 5, 0, 5), Orientation = StackOrientation.Horizontal };
 			qtyLayout.Children.Add(GetViewWithLabel<Label>("Qty", qtyLabel, LayoutOptions.StartAndExpand));
 
@@ -161,7 +161,7 @@ namespace Procure
 			};
 			pie.SetBinding(RadChartBase.PaletteProperty, "Palette");
 			pie.Series[0].SetBinding(ChartSeries.ItemsSourceProperty, "Data");
-			pie.SetBinding(OpacityProperty, nameof(OrderDetail.BudgetOpacity));
+			pie.SetBinding(VisualElement.OpacityProperty, nameof(OrderDetail.BudgetOpacity));
 
 			var glSumCaretButton = new CaretButton(glSummaryButton);
 			var glSummaryLayout = new StackLayout

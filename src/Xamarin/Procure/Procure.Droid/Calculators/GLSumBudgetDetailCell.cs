@@ -19,7 +19,7 @@ namespace Procure
                 Padding = 5
             };
 
-            frame.SetBinding(Frame.BackgroundColorProperty, nameof(GLSumBudgetResponse.BackgroundColor));
+            frame.SetBinding(Frame.BackgroundColorProperty, nameof(GLSumItemViewModel.BackgroundColor));
 
             var _stackLayout = new StackLayout
             {
@@ -42,18 +42,18 @@ namespace Procure
 
             var facilityLabel = GetDetailLabel();
             facilityLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
-            facilityLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.Facility));
+            facilityLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.Facility));
 
             var totalBoldLabel = GetBoldDetailLabel();
             var totalStackLayout = GetViewWithLabel("Total", totalBoldLabel, LayoutOptions.EndAndExpand);
             totalBoldLabel.SetBinding(Label.TextProperty, "Total");
 
             var budgetThisPeriodBoldLabel = GetBoldDetailLabel();
-            budgetThisPeriodBoldLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.BudgetThisPeriod));
+            budgetThisPeriodBoldLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.BudgetThisPeriod));
             var budgetThisPeriodStackLayout = GetViewWithLabel("Budget this period", budgetThisPeriodBoldLabel, LayoutOptions.StartAndExpand);
 
             var purchaseThisPeriodBoldLabel = GetBoldDetailLabel();
-            purchaseThisPeriodBoldLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.PurchasesThisPeriod));
+            purchaseThisPeriodBoldLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.PurchasesThisPeriod));
             var purchaseThisPeriodStackLayout = GetViewWithLabel("Purchases This Period (Including Current Order)", purchaseThisPeriodBoldLabel, LayoutOptions.StartAndExpand);
 
             var percentOfBudgetLabel = GetDetailLabel();
@@ -69,13 +69,13 @@ namespace Procure
             {
                 ShowLabels = true,
                 RadiusFactor = 0.8,
-                LabelBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(ChartData.Label) },
+                LabelBinding = new PropertyNameDataPointBinding() { PropertyName = nameof(CategoricalData.Label) },
                 ValueBinding = new PropertyNameDataPointBinding() { PropertyName = "Value" }
             });
 
             budgetPieChart.SetBinding(RadPieChart.PaletteProperty, "Palette");
             budgetPieChart.Series[0].SetBinding(PieSeries.ItemsSourceProperty, "Data");
-            budgetPieChart.SetBinding(RadPieChart.OpacityProperty, nameof(GLSumBudgetResponse.BudgetOpacity));
+            budgetPieChart.SetBinding(RadPieChart.OpacityProperty, nameof(GLSumItemViewModel.BudgetOpacity));
 
 
             var budgetPieChartStakLayout = new StackLayout
@@ -147,19 +147,19 @@ namespace Procure
             {
                 var itemLabel = GetBoldDetailLabel();
                 var itemAmtStackLayout = GetViewWithLabel("Item Amount", itemLabel, LayoutOptions.StartAndExpand);
-                itemLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.ItemAmt));
+                itemLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.ItemAmt));
 
                 var taxLabel = GetBoldDetailLabel();
                 var taxStackLayouts = GetViewWithLabel("Tax", taxLabel, LayoutOptions.EndAndExpand);
-                taxLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.Tax));
+                taxLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.Tax));
 
                 var sacLabel = GetBoldDetailLabel();
                 var sacStackLayout = GetViewWithLabel("Sac Amount", sacLabel, LayoutOptions.StartAndExpand);
-                sacLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.SacAmt));
+                sacLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.SacAmt));
 
                 var sacTaxLabel = GetBoldDetailLabel();
                 var sacTaxStackLayout = GetViewWithLabel("Sac Tax", sacTaxLabel, LayoutOptions.EndAndExpand);
-                sacTaxLabel.SetBinding(Label.TextProperty, nameof(GLSumBudgetResponse.SacTax));
+                sacTaxLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.SacTax));
 
                 invoiceStackLayout.Children.Add(itemAmtStackLayout);
                 invoiceStackLayout.Children.Add(taxStackLayouts);

@@ -1,5 +1,3 @@
-using Procure.Forms;
-using Procure.Forms.Pages;
 using SatelliteMenu;
 using System.Collections.Generic;
 using Telerik.XamarinForms.ChartView;

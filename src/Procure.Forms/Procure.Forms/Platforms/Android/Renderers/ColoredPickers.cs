@@ -15,8 +15,8 @@ namespace Procure.Droid
             base.OnElementChanged(e);
             if (Control != null)
             {
-                Control.SetTextColor(Procure.Forms.UIStyles.Blue.ToAndroid());
-                Control.TextSize = (float)Procure.Forms.UIStyles.DefaultText.FontSize;
+                Control.SetTextColor(UIStyles.Blue.ToAndroid());
+                Control.TextSize = (float)UIStyles.DefaultText.FontSize;
                 Control.SetBackgroundColor(Xamarin.Forms.Color.Transparent.ToAndroid());
                 Control.SetPadding(10, 0, 0, 0);
             }

@@ -15,7 +15,7 @@ namespace Procure.Droid
             base.OnElementChanged(e);
             if (Control != null)
             {
-                Control.TextSize = (float)Procure.Forms.UIStyles.DefaultText.FontSize;
+                Control.TextSize = (float)UIStyles.DefaultText.FontSize;
                 Control.SetBackgroundColor(Xamarin.Forms.Color.White.ToAndroid());
             }
         }

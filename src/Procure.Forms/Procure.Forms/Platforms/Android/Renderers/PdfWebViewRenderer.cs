@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Webkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using Procure.Forms;
 
 namespace Procure.Droid {
     public class PdfWebViewRenderer : WebViewRenderer {

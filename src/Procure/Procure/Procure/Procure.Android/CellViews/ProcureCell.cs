@@ -74,7 +74,7 @@ namespace Procure
             return statusLayout;
         }
 
-        protected static void GotoStatusPage(StausHistoryRequestType type,  long id, long detailId)
+        protected static void GotoStatusPage(StausHistoryRequestType type,  long id, long detailId = 0)
         {
             var page = new StatusPage(type, id, detailId);
             App.MDPage.Detail.Navigation.PushAsync(page);

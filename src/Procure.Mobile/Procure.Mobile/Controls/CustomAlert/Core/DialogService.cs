@@ -1,0 +1,62 @@
+using System;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Procure.Controls.CustomDialogs.Services.Imp
+{
+    public class DialogService : IDialogService
+    {
+        static ProcureBusyPage busyPage;
+
+        public Task ShowDialogAsync(string title, string message, string buttonText)
+        {
+            return ShowOkDialogAsync(message, null);
+        }
+
+        public Task ShowInformationDialogAsync(string message)
+        {
+            return ShowOkDialogAsync(message, null);
+        }
+
+        public Task ShowOkDialogAsync(string message, Action action)
+        {
+            Device.BeginInvokeOnMainThread(() => PopupNavigation.Instance.PushAsync(new OkDialog(message, action)));
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> ShowConfirmationDialogAsync(string message, string yesButtonText = "Yes", string noButtonText = "No")
+        {
+            return Application.Current.MainPage.DisplayAlert(string.Empty, message, yesButtonText, noButtonText);
+        }
+
+        public Task CloseOpendDialogsAsync()
+        {
+            return PopupNavigation.Instance.PopAllAsync();
+        }
+
+        public Task ShowActivity(string text, Action action)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                busyPage = new ProcureBusyPage(PopupNavigation.Instance);
+                busyPage.SetText(text);
+                PopupNavigation.Instance.PushAsync(busyPage);
+            });
+            return Task.Run(action);
+        }
+
+        public Task HideActivity()
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                if (busyPage != null)
+                {
+                    busyPage.ChangeStatusAsync(false);
+                    busyPage = null;
+                }
+            });
+            return Task.CompletedTask;
+        }
+    }
+}

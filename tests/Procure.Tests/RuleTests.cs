@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Procure;
+using Xunit;
+
+namespace Procure.Tests
+{
+    // The app's own rules that the jobs rest on, called directly.
+    public class RuleTests
+    {
+        static RuleTests()
+        {
+            // Cache and the offline item touch the device's database: keep it in a folder of the test's own.
+            var home = Path.Combine(Path.GetTempPath(), "procure-rules-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+
+        static InvoiceDetailOfflineItem Item(string code, decimal qty, decimal price, long glId = 7)
+            => new InvoiceDetailOfflineItem { ItemCode = code, UmID = 1, GlId = glId, Qty = qty, Price = price };
+
+        [Fact]
+        public void OfflineInvoiceValidateDropsInvalidItemsAndTotalsTheRest()
+        {
+            var invoice = new InvoiceDetailOfflineResult
+            {
+                Code = "INV-1", FacilityID = 2, VendorID = 3, TotalTax = 1.50M, Sac = 2M,
+                Items = new List<InvoiceDetailOfflineItem> { Item("A", 2, 10.005M), Item("", 1, 5), Item("C", 1, 4, glId: 0) }
+            };
+
+            Assert.Equal(string.Empty, invoice.Validate());
+            Assert.Single(invoice.Items);
+            Assert.Equal(2 * 10.01M + 1.50M + 2M, invoice.Total);
+        }
+
+        [Fact]
+        public void OfflineInvoiceValidateNamesEachMissingField()
+        {
+            var invoice = new InvoiceDetailOfflineResult { Items = new List<InvoiceDetailOfflineItem> { Item("A", 1, 0) } };
+
+            var message = invoice.Validate();
+
+            Assert.Contains("Invoice Number can not be empty", message);
+            Assert.Contains("Please select facility", message);
+            Assert.Contains("Please select vendor", message);
+            Assert.Contains("Please add atleast one line item", message);
+        }
+
+        [Theory]
+        [InlineData(0, "No Attachments")]
+        [InlineData(1, "1 Attachment")]
+        [InlineData(3, "3 Attachments")]
+        public void FormatNumberCountsInWords(int count, string expected)
+        {
+            Assert.Equal(expected, Util.FormatNumber(count, "Attachment"));
+        }
+    }
+}
