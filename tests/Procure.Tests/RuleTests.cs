@@ -13,7 +13,7 @@ namespace Procure.Tests
         {
             // Cache and the offline item touch the device's database: keep it in a folder of the test's own.
             var home = Path.Combine(Path.GetTempPath(), "procure-rules-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
         }
 

@@ -11,6 +11,8 @@ using Firebase.Messaging;
 using WindowsAzure.Messaging;
 using Newtonsoft.Json;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Procure.Droid.FirebaseService))]
+
 namespace Procure.Droid
 {
     [Service]

@@ -6,7 +6,8 @@ namespace Procure
     {
         public static readonly BindableProperty ValueProperty =
          BindableProperty.Create(nameof(Value),
-                 typeof(bool), typeof(SwitchLabel), false, BindingMode.TwoWay);
+                 typeof(bool), typeof(SwitchLabel), false, BindingMode.TwoWay,
+                 propertyChanged: (bindable, oldValue, newValue) => ((SwitchLabel)bindable)._switch.IsToggled = (bool)newValue);
 
         public bool Value
         {
@@ -41,6 +42,7 @@ namespace Procure
                 IsToggled = value,
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
+            _switch.Toggled += (sender, e) => Value = e.Value;
             Value = value;
             Orientation = StackOrientation.Horizontal;
             HorizontalOptions = LayoutOptions.EndAndExpand;

@@ -70,7 +70,7 @@ namespace Procure
             }
             MenuItems = new ObservableCollection<Grouping<string, string>>();
             MenuItems.Add(new Grouping<string, string>("Home", new List<string> { "Login" }));
-            CurrentServerURL = Constants.CurrentServerURL;
+            CurrentServerURL = Environment.GetEnvironmentVariable("PROCURE_SERVER_URL") ?? Constants.CurrentServerURL;
             StartDate = DateTime.Now.Date.AddMonths(-2);
             EndDate = DateTime.Now.Date.AddDays(1);
             PagingDetails = new List<Paging>();

@@ -88,7 +88,7 @@ namespace Procure.Views
 					{
 						HideLoading();
 
-                        if (Cache.Instance.ServerVersion != "5.0")
+                        if (login != null && Cache.Instance.ServerVersion != "5.0")
                         {
 							OnMenuSelect("OldVersion");
 							return;

@@ -20,6 +20,7 @@ namespace Rg.Plugins.Popup.Contracts
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
         Task PopAllAsync(bool animate = true);
+        Task RemovePageAsync(PopupPage page, bool animate = true);
     }
 }
 
@@ -44,16 +45,13 @@ namespace Rg.Plugins.Popup.Services
             return Task.CompletedTask;
         }
 
-        public Task PopAsync(bool animate = true)
+        public Task PopAsync(bool animate = true) => RemovePageAsync(Pages.LastOrDefault(), animate);
+
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            PopupPage page;
-            lock (Pages)
-            {
-                page = Pages.LastOrDefault();
-                if (page == null) return Task.CompletedTask;
-                Pages.Remove(page);
-            }
-            page.SendDisappearing();
+            bool removed;
+            lock (Pages) removed = page != null && Pages.Remove(page);
+            if (removed) page.SendDisappearing();
             return Task.CompletedTask;
         }
 

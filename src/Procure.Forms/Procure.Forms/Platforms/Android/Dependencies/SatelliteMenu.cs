@@ -4,6 +4,8 @@ using Telerik.XamarinForms.ChartView;
 using Xamarin.Forms;
 using static SatelliteMenu.SatelliteMenuButton;
 
+[assembly: Dependency(typeof(Procure.Droid.SatelliteMenu))]
+
 namespace Procure.Droid
 {
     public class SatelliteMenu : ISatelliteMenu {

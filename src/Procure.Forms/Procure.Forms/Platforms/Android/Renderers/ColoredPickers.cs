@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Picker), typeof(Procure.Droid.ColoredPickerRenderer))]
+
 namespace Procure.Droid
 {
     public class ColoredPickerRenderer : PickerRenderer

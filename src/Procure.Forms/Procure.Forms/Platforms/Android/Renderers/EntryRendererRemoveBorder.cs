@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(Procure.Droid.BorderLessEntryRenderer))]
+
 namespace Procure.Droid
 {
     public class BorderLessEntryRenderer : EntryRenderer

@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Procure.ExtendedDatePicker), typeof(Procure.Droid.ExtendedDatePickerRenderer))]
+
 namespace Procure.Droid
 {
     public class ExtendedDatePickerRenderer : DatePickerRenderer

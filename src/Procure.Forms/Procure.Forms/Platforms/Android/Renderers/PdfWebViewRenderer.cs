@@ -5,6 +5,8 @@ using Android.Webkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Procure.PdfWebView), typeof(Procure.Droid.PdfWebViewRenderer))]
+
 namespace Procure.Droid {
     public class PdfWebViewRenderer : WebViewRenderer {
         public PdfWebViewRenderer(Context context) : base(context) {

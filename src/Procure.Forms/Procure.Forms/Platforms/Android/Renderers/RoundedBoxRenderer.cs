@@ -3,6 +3,8 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Procure.RoundedBoxView), typeof(Procure.Droid.RoundedBoxViewRenderer))]
+
 namespace Procure.Droid
 {
     public class RoundedBoxViewRenderer : BoxRenderer

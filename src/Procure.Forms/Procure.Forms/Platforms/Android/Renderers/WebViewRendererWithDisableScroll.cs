@@ -3,6 +3,8 @@ using Android.OS;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Procure.CustomWebView), typeof(Procure.Droid.CustomWebViewRenderer))]
+
 namespace Procure.Droid
 {
     public class CustomWebViewRenderer : WebViewRenderer

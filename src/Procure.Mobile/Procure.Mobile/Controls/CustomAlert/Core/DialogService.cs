@@ -52,7 +52,7 @@ namespace Procure.Controls.CustomDialogs.Services.Imp
             {
                 if (busyPage != null)
                 {
-                    busyPage.ChangeStatusAsync(false);
+                    PopupNavigation.Instance.RemovePageAsync(busyPage);
                     busyPage = null;
                 }
             });

@@ -6,6 +6,8 @@ using Android.Webkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Dependency(typeof(Procure.Droid.FileOpenDialog))]
+
 namespace Procure.Droid
 {
     public class FileOpenDialog : IOpenFile {
