@@ -155,7 +155,7 @@ namespace ProcureServer
                 Dashboard = new { NewsMessages = Db.News.OrderByDescending(n => n.Days).Select(n => new { Date = Day(Db.Today.AddDays(n.Days)), n.Message }).ToList() },
                 GraphResult = Db.Graph.Select(g => new { g.S, g.C, D = Day(month.AddMonths(-g.Months)), N = g.N.ToString(), g.T }).ToList()
             };
-            return new Reply(0, result, null, "ok", token);
+            return new Reply(0, result, null, "ok token=" + token, token);
         }
 
         static Reply Logout(Req r)
@@ -168,7 +168,7 @@ namespace ProcureServer
         static Reply UserProfile(Req r)
         {
             r.U.AuthId = r.S("AuthId");
-            return Ok(new { Success = true }, $"register os={r.I("OS")}");
+            return Ok(new { Success = true }, $"register os={r.I("OS")} token={r.U.AuthId}");
         }
 
         static bool ViewOnly(Req r, string menu) => r.U.ViewOnly.Contains(menu);
