@@ -46,7 +46,7 @@ namespace AndroidHost
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                var args = Split(line);
+                var args = line.StartsWith("push ") ? new List<string> { "push", line.Substring(5) } : Split(line);
                 if (args.Count == 0) continue;
                 if (args[0] == "quit") break;
                 string error = null;

@@ -115,8 +115,10 @@ namespace AndroidHost
                         Tap = () =>
                         {
                             lock (Phone.Gate) if (notification.AutoCancel) Phone.Notifications.Remove(id);
-                            if (notification.ContentIntent?.Intent.Component?.IsInstanceOfType(activity) == true)
-                                activity.PerformNewIntent(notification.ContentIntent.Intent);
+                            var intent = notification.ContentIntent?.Intent;
+                            if (intent?.Component?.IsInstanceOfType(activity) != true) return;
+                            Phone.Show($"{intent.Component.Name} came back with: " + string.Join(", ", intent.Extras?.Values.Select(e => $"{e.Key}={e.Value}") ?? new string[0]));
+                            activity.PerformNewIntent(intent);
                         }
                     });
                 }

@@ -92,7 +92,13 @@ namespace Procure.Views
                         {
                             return;
                         }
-                        page.OnMenuSelect(Cache.Instance.ServerVersion != Constants.CurrentVersion ? "OldVersion" : "Dashboard");
+                        if (Cache.Instance.ServerVersion != Constants.CurrentVersion)
+                        {
+                            page.OnMenuSelect("OldVersion");
+                            return;
+                        }
+                        DependencyService.Get<IRegisterNotification>().RegisterForRemoteNotifications();
+                        page.OnMenuSelect("Dashboard");
                     });
                 });
             };

@@ -97,6 +97,7 @@ namespace Procure.Views
                         if (login != null)
 						{
 							Cache.Instance.Request = loginData.LoginData;
+							DependencyService.Get<IRegisterNotification>().RegisterForRemoteNotifications();
 							OnMenuSelect("Dashboard");
 						}
 					});
