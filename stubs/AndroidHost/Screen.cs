@@ -140,7 +140,7 @@ namespace AndroidHost
 
         void Render(View view, int indent)
         {
-            if (view == null || !view.IsVisible) return;
+            if (view == null || !view.IsVisible || view.Opacity == 0) return;
             Platform.GetRenderer(view);
             var tappable = view.Taps.Any();
             switch (view)
@@ -203,8 +203,9 @@ namespace AndroidHost
                     foreach (var item in accordion.Children)
                     {
                         Add(indent, (item.IsExpanded ? "v " : "> ") + item.HeaderText);
+                        Touch("label", item, item.HeaderText, () => item.IsExpanded = !item.IsExpanded);
                         Render(item.Header, indent + 2);
-                        Render(item.Content, indent + 2);
+                        if (item.IsExpanded) Render(item.Content, indent + 2);
                     }
                     return;
                 case RadExpander expander:
@@ -274,21 +275,16 @@ namespace AndroidHost
             {
                 var siblings = parent.Children.ToList();
                 int index = siblings.IndexOf(child);
-                var before = siblings.Take(index).Reverse().Select(s => LabelIn(s, last: true)).FirstOrDefault(l => l != null);
-                var after = siblings.Skip(index + 1).Select(s => LabelIn(s, last: false)).FirstOrDefault(l => l != null);
-                if (before != null) yield return before;
-                if (after != null) yield return after;
-                if (before != null || after != null) yield break;
+                var labels = siblings.Take(index).Reverse().SelectMany(s => LabelsIn(s).Reverse())
+                    .Concat(siblings.Skip(index + 1).SelectMany(LabelsIn)).ToList();
+                foreach (var label in labels) yield return label;
+                if (labels.Count > 0) yield break;
             }
         }
 
-        static string LabelIn(View view, bool last)
-        {
-            if (view is Label label) return label.Text?.Trim().TrimEnd(':').Trim();
-            if (view is not Layout<View> layout) return null;
-            var labels = layout.Children.Select(c => LabelIn(c, last)).Where(l => l != null);
-            return last ? labels.LastOrDefault() : labels.FirstOrDefault();
-        }
+        static IEnumerable<string> LabelsIn(View view)
+            => view is Label label && label.Text != null ? new[] { label.Text.Trim().TrimEnd(':').Trim() }
+             : view is Layout<View> layout ? layout.Children.SelectMany(LabelsIn) : Enumerable.Empty<string>();
 
         static string HtmlText(string html)
         {

@@ -73,7 +73,7 @@ namespace Procure.Views
 					MainListView.BindingContext = ViewData;
 					MainListView.SetBinding(ListView.ItemsSourceProperty, "List");
 					MainListView.SetBinding(ListView.RefreshCommandProperty, "LoadCommand");
-					MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.TwoWay);
+					MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.OneWay);
 					MainListView.ItemTapped += (sender, e) =>
 					{
 						var o = (Order)e.Item;

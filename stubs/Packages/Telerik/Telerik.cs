@@ -54,9 +54,9 @@ namespace Telerik.XamarinForms.Chart
         public DataPointBinding ValueBinding { get; set; }
         public double RadiusFactor { get; set; }
 
-        // The slices as "label value" pairs.
+        // What the slices show: their labels, or their values when labels are off.
         internal IEnumerable<string> Slices => (ItemsSource ?? new object[0]).Cast<object>()
-            .Select(item => $"{LabelBinding?.GetValue(item)} {ValueBinding?.GetValue(item)}".Trim());
+            .Select(item => $"{(ShowLabels ? LabelBinding : ValueBinding)?.GetValue(item)}".Trim()).Where(s => s.Length > 0);
     }
 
     public abstract class RadChartBase : View
