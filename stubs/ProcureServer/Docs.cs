@@ -100,11 +100,21 @@ public static partial class Api
             && Has(r.I("SearchType") == 1 ? i.Order : i.Code, r.S("SearchCode")))
         .OrderByDescending(i => i.Date).ThenByDescending(i => i.Id), r, InvoiceJson);
 
+    // The last invoice list each session asked for: an approve, hold or release answers with it, as the page it came from shows it.
+    static readonly Dictionary<string, Req> LastInvoiceList = new();
+
+    static Reply ParentList(Req r, string log)
+        => LastInvoiceList.TryGetValue(r.S("AccessToken"), out var list) ? new Reply(5, InvoiceList(list, list.B("IsApproval"), list.B("IsHold")), null, log) : Ok(true, log);
+
     static Reply Invoices(Req r)
     {
         long id = r.L("InvoiceId");
         bool approve = r.B("IsApproval"), hold = r.B("IsHold"), release = r.B("IsRelease");
-        if (id <= 0) return new Reply(5, InvoiceList(r, approve, hold), null, approve ? "approvals" : hold ? "holds" : "list");
+        if (id <= 0)
+        {
+            LastInvoiceList[r.S("AccessToken")] = r;
+            return new Reply(5, InvoiceList(r, approve, hold), null, approve ? "approvals" : hold ? "holds" : "list");
+        }
         var inv = Db.Invoices.FirstOrDefault(x => x.Id == id);
         if (inv == null) return Err(-1, "Invoice not found.");
         if (!approve && !hold && !release)
@@ -122,7 +132,7 @@ public static partial class Api
         {
             if (!AwaitsMe(inv, r)) return Err(-200, $"Invoice {inv.Code} is not awaiting your approval.", null, $"approve {id}");
             SignOff(inv, r);
-            return new Reply(5, InvoiceList(r, true, false), null, $"approve {id}");
+            return ParentList(r, $"approve {id}");
         }
         if (hold)
         {
@@ -130,13 +140,13 @@ public static partial class Api
             inv.PrevStatus = inv.Status;
             inv.Status = OnHold;
             inv.History.Add(NewHist(r, OnHold, r.S("Note")));
-            return Ok(true, $"hold {id}");
+            return ParentList(r, $"hold {id}");
         }
         if (inv.Status != OnHold) return Err(-400, $"Invoice {inv.Code} is not on hold.", null, $"release {id}");
         inv.Status = inv.PrevStatus ?? (inv.Approvers.Count > 0 ? NeedsApproval : "Approved");
         inv.PrevStatus = null;
         inv.History.Add(NewHist(r, "Released", r.S("Note")));
-        return new Reply(5, InvoiceList(r, false, true), null, $"release {id}");
+        return ParentList(r, $"release {id}");
     }
 
     // Receiving date / receiving status of the changed rows (parallel arrays).

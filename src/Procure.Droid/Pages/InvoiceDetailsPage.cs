@@ -109,7 +109,7 @@ namespace Procure
             this.MainListView.IsPullToRefreshEnabled = true;
 
             this.MainListView.BindingContext = ViewData;
-            this.MainListView.SetBinding(ItemsView.ItemsSourceProperty, $"List");
+            this.MainListView.SetBinding(ListView.ItemsSourceProperty, $"List");
             this.MainListView.SetBinding(ListView.RefreshCommandProperty, $"LoadCommand");
             this.MainListView.SetBinding(ListView.IsRefreshingProperty, $"IsBusy", BindingMode.TwoWay);
             if (MainStack.Children.Contains(PlaceHolder))
@@ -469,7 +469,7 @@ namespace Procure
             {
                 ToolbarItems.Add(new ToolbarItem("Setting", "icon_settings.png", () =>
                  {
-                     if (MainStack.Children.Count == 3)
+                     if (MainStack.Children[0] == AttachmentView)
                      {
                          MainStack.Children.Insert(0, GetMenu());
                      }

@@ -798,8 +798,10 @@ namespace Procure
             {
                 ToolbarItems.Add(new ToolbarItem("Setting", "icon_settings.png", new Action(() => 
                 {
-                    if (MainStack.Children.Count == 3)
+                    if (MainStack.Children.Count == 2)
                         MainStack.Children.Insert(0, GetMenu());
+                    else
+                        MainStack.Children.RemoveAt(0);
                 }), ToolbarItemOrder.Default, 0));
 
                 LoadData();
