@@ -149,7 +149,7 @@ namespace AndroidHost
             var kind = order.FirstOrDefault(k => text.StartsWith(k + ":", StringComparison.OrdinalIgnoreCase));
             if (kind != null) text = text.Substring(kind.Length + 1);
             var target = Find(screen.Targets.Where(t => t.Tap != null && (kind == null || t.Kind == kind)).OrderBy(t => Array.IndexOf(order, t.Kind)), text,
-                t => new[] { t.Text }.Concat(t.Lines));
+                t => new[] { t.Text }.Concat(t.Lines), t => t.Kind == "label" && t.Row == null ? t.Names : new string[0]);
             if (target == null) return $"nothing to tap shows '{text}'";
             target.Tap();
             return null;
@@ -157,21 +157,23 @@ namespace AndroidHost
 
         static string Field(Screen screen, string name, string kind, Action<Target> set)
         {
-            var target = Find(screen.Targets.Where(t => t.Kind == kind), name, t => t.Names);
+            var target = Find(screen.Targets.Where(t => t.Kind == kind), name, t => t.Names, t => new string[0]);
             if (target == null) return $"no {kind} '{name}' on the screen";
             set(target);
             return null;
         }
 
-        // The first target whose text matches exactly, else one containing it; "ROW/TEXT" looks only in the list row showing ROW.
-        static Target Find(IEnumerable<Target> targets, string text, Func<Target, IEnumerable<string>> names)
+        // The first target whose text (else the label beside it) matches exactly, else one containing it;
+        // "ROW/TEXT" looks only in the list row showing ROW.
+        static Target Find(IEnumerable<Target> targets, string text, Func<Target, IEnumerable<string>> names, Func<Target, IEnumerable<string>> besides)
         {
             var all = targets.ToList();
             Target Match(IEnumerable<Target> within, string wanted)
             {
-                bool Exact(Target t) => names(t).Any(n => string.Equals(n?.Trim(), wanted, StringComparison.OrdinalIgnoreCase));
-                bool Contains(Target t) => names(t).Any(n => n != null && n.IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
-                return within.FirstOrDefault(Exact) ?? within.FirstOrDefault(Contains);
+                bool Exact(IEnumerable<string> n) => n.Any(s => string.Equals(s?.Trim(), wanted, StringComparison.OrdinalIgnoreCase));
+                bool Contains(IEnumerable<string> n) => n.Any(s => s != null && s.IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
+                return within.FirstOrDefault(t => Exact(names(t))) ?? within.FirstOrDefault(t => Exact(besides(t)))
+                    ?? within.FirstOrDefault(t => Contains(names(t))) ?? within.FirstOrDefault(t => Contains(besides(t)));
             }
             var found = Match(all, text);
             int slash = text.LastIndexOf('/');

@@ -125,9 +125,10 @@ namespace AndroidHost
             }
         }
 
-        void Add(int indent, string text)
+        string Add(int indent, string text)
         {
             if (!string.IsNullOrWhiteSpace(text)) Lines.Add(new string(' ', indent) + text.Trim());
+            return text?.Trim();
         }
 
         Target Touch(string kind, Element element, string text, Action tap = null)
@@ -146,9 +147,13 @@ namespace AndroidHost
             switch (view)
             {
                 case Label label:
-                    Add(indent, label.Text);
-                    if (label.Text != null && (tappable || Ancestors(label).Any(a => a.Taps.Any())))
-                        Touch("label", label, label.Text.Trim(), () => SendTap(label));
+                    // An empty label that takes taps is a blank box, known by the label beside it.
+                    bool blank = string.IsNullOrWhiteSpace(label.Text);
+                    if (!tappable && !Ancestors(label).Any(a => a.Taps.Any())) Add(indent, label.Text);
+                    else if (!blank || tappable)
+                    {
+                        Touch("label", label, Add(indent, blank ? "[ ]" : label.Text), () => SendTap(label));
+                    }
                     return;
                 case Xamarin.Forms.Button button:
                     var caption = button.Text ?? System.IO.Path.GetFileNameWithoutExtension(button.ImageSource?.ToString() ?? "button");
@@ -161,8 +166,8 @@ namespace AndroidHost
                     return;
                 case Entry entry:
                     var text = entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "****" : entry.Text;
-                    Add(indent, entry.Placeholder == null ? $"[{text}]" : $"[{entry.Placeholder}: {text}]");
-                    Touch("entry", entry, entry.Text);
+                    Add(indent, (entry.Placeholder == null ? $"[{text}]" : $"[{entry.Placeholder}: {text}]") + (entry.IsEnabled ? "" : " (read-only)"));
+                    if (entry.IsEnabled) Touch("entry", entry, entry.Text);
                     return;
                 case Switch toggle:
                     Add(indent, toggle.IsToggled ? "(on)" : "(off)");

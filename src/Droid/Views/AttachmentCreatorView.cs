@@ -6,6 +6,7 @@ using Procure.Views;
 using Xamarin.Forms;
 using System.Linq;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 
 namespace Procure
@@ -36,7 +37,7 @@ namespace Procure
         }
 
 
-        public async void SaveMedia(MediaFile file = null,string nameOfFile = "")
+        public async Task SaveMedia(MediaFile file = null,string nameOfFile = "")
         {
             var createFileReq = new MultipartFormDataContent();
             createFileReq.Add(new StreamContent(file.GetStream()), "file", file.Path);
@@ -45,7 +46,7 @@ namespace Procure
             createFileReq.Headers.Add("SourceType", ((int)Type).ToString());
             createFileReq.Headers.Add("FileName", nameOfFile);
 
-            HttpClient clientOfFile = new HttpClient { BaseAddress = new Uri("http://203.0.113.10:88/api/") };
+            HttpClient clientOfFile = new HttpClient { BaseAddress = new Uri(Cache.Instance.CurrentServerURL) };
             var requestOfFile = await clientOfFile.PostAsync("FileUpload", createFileReq);
             var IdOfFile = await requestOfFile.Content.ReadAsStringAsync();
 
@@ -127,9 +128,9 @@ namespace Procure
                 ShowLoading("", () =>
                 {
 
-                  Device.BeginInvokeOnMainThread(() =>
+                  Device.BeginInvokeOnMainThread(async () =>
                     {
-                        SaveMedia(file, nameEntry.Text);
+                        await SaveMedia(file, nameEntry.Text);
 
                         HideLoading();
 

@@ -79,7 +79,7 @@ namespace Procure
                 return;
             Device.BeginInvokeOnMainThread(() =>
             {
-                App.CurrentPage.Navigation.PushAsync(new AttachmentCreatorView(file, Type, SourceID, Attachments, GetView));
+                Navigation.PushAsync(new AttachmentCreatorView(file, Type, SourceID, Attachments, GetView));
             });
         }
 

@@ -258,12 +258,14 @@ namespace Xamarin.Forms
 
     public class DatePicker : View
     {
+        DateTime minimum = new DateTime(1900, 1, 1), maximum = new DateTime(2100, 12, 31);
         public static readonly BindableProperty DateProperty = BindableProperty.Of<DatePicker, DateTime>(nameof(Date), DateTime.Today, BindingMode.TwoWay,
-            (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)), (b, v) => ((DateTime)v).Date);
+            (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
+            (b, v) => ((DateTime)v).Date < ((DatePicker)b).minimum ? ((DatePicker)b).minimum : ((DateTime)v).Date > ((DatePicker)b).maximum ? ((DatePicker)b).maximum : ((DateTime)v).Date);
         public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
         public string Format { get; set; } = "d";
-        public DateTime MinimumDate { get; set; } = new DateTime(1900, 1, 1);
-        public DateTime MaximumDate { get; set; } = new DateTime(2100, 12, 31);
+        public DateTime MinimumDate { get => minimum; set { minimum = value.Date; Date = Date; } }
+        public DateTime MaximumDate { get => maximum; set { maximum = value.Date; Date = Date; } }
         public event EventHandler<DateChangedEventArgs> DateSelected;
     }
 
@@ -309,10 +311,7 @@ namespace Xamarin.Forms
     public class StreamImageSource : ImageSource
     {
         public Func<Stream> Stream { get; set; }
-        public override string ToString()
-        {
-            using (var s = Stream()) return $"picture, {s.Length} bytes";
-        }
+        public override string ToString() => $"picture, {Stream().Length} bytes";
     }
 
     public class Image : View

@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Procure.Tests
+{
+    // Offline invoice entry: search, create, edit, items, save, submit, delete; attachments and photos (issue: offline).
+    public class OfflineTests
+    {
+        static Device AliceOnOffline(Backend backend)
+        {
+            var device = new Device(backend);
+            device.Login();
+            device.Do("menu", "tap \"Offline Invoice Entry\"");
+            return device;
+        }
+
+        static string[] Codes(string screen) => screen.Split('\n').Where(l => l.StartsWith("- ")).Select(l => l.Substring(2).Split(' ')[0]).ToArray();
+
+        static string Offline(Backend backend, long id)
+            => backend.Post("InvoiceOfflineDetail", ("AccessToken", backend.TokenOf("alice")), ("InvoiceOfflineId", id.ToString())).GetProperty("Result").ToString();
+
+        [Fact]
+        public void ListSearchesByNumberDatesAndPages()
+        {
+            using var backend = new Backend();
+            using var device = AliceOnOffline(backend);
+            Assert.Contains("- GBP-1187  Entry | Date :  " + DateTime.Today.AddDays(-12).ToString("M/d/yyyy") + "  Total: $117.00 | Riverside Clinic | Green Bay Produce", device.Screen);
+            Assert.Equal(10, Codes(device.Screen).Length);
+
+            Assert.Single(Codes(device.Do("tap Setting", "step \"Page 1 of 2\" up", "tap ok")));
+            Assert.Equal(10, Codes(device.Do("step \"Page 2 of 2\" down", "tap ok")).Length);
+            Assert.Equal(new[] { "ACE-20931", "GBP-1187", "ACE-20877" },
+                Codes(device.Do($"date \"Date From\" {DateTime.Today.AddDays(-21):yyyy-MM-dd}", "tap ok")));
+            Assert.Equal(new[] { "GBP-1187" }, Codes(device.Do("type \"Invoice No\" 1187")));
+        }
+
+        [Fact]
+        public void NewOfflineInvoiceIsSavedWithItsItemsAndTotal()
+        {
+            using var backend = new Backend();
+            using var device = AliceOnOffline(backend);
+
+            device.Do("tap \"Add Offline Invoice\"", "type \"Invoice Number\" GBP-2001", "tap Vendor");
+            Assert.Equal(new[] { "ACE", "GBP" }, Codes(device.Screen));
+            device.Do("tap \"Green Bay Produce\"", "tap Location");
+            Assert.Equal(new[] { "NWH", "RSD" }, Codes(device.Screen));
+            device.Do("tap \"Riverside Clinic\"", "type \"Reference 1\" Kitchen", "type \"Reference 2\" WK-50", "type \"Total Tax\" 1.25", "type \"Shipping & Handling\" 3");
+            device.Do("tap \"Add Invoice Item\"", "type \"Item Number\" GBP-TOM", "type \"Item Name\" \"Tomatoes, Roma\"", "tap \"Unit Of Measure\"", "tap Pound",
+                "tap \"GL Code\"", "tap 5100-03", "type Quantity 40", "type Price 1.35");
+            Assert.Contains("[Total: $54.00]", device.Screen);
+
+            var screen = device.Do("tap ok", "tap Save");
+
+            Assert.Contains("- Tomatoes, Roma | Item :  GBP-TOM  Price/Unit :  $1.35/LB | GL Code :  5100-03  Qty :  40", screen);
+            Assert.Contains("(Delete)  (Add Attachment)", screen);
+            var id = long.Parse(backend.Log.Single(l => l.StartsWith("InvoiceOfflineUpdate alice save ")).Split(' ')[3]);
+            var saved = Offline(backend, id);
+            Assert.Contains("\"Total\":58.25", saved);
+            Assert.Contains("\"Ref2\":\"WK-50\"", saved);
+            Assert.Contains("\"ItemCode\":\"GBP-TOM\"", saved);
+        }
+
+        [Fact]
+        public void SavingWithoutNumberOrVendorShowsTheMessageAndSendsNothing()
+        {
+            using var backend = new Backend();
+            using var device = AliceOnOffline(backend);
+
+            var screen = device.Do("tap \"Add Offline Invoice\"", "tap Save");
+            Assert.Contains("Invoice Number can not be empty", screen);
+            Assert.Contains("Please select vendor", screen);
+
+            screen = device.Do("tap \"Fix it!\"", "type \"Invoice Number\" X-1", "tap Save");
+            Assert.DoesNotContain("Invoice Number can not be empty", screen);
+            Assert.Contains("Please select vendor", screen);
+            Assert.DoesNotContain(backend.Log, l => l.StartsWith("InvoiceOfflineUpdate"));
+        }
+
+        [Fact]
+        public void EditSubmitAndDeleteEntries()
+        {
+            using var backend = new Backend();
+            using var device = AliceOnOffline(backend);
+
+            var screen = device.Do("tap GBP-1187", "tap Tomatoes", "type Quantity 50", "tap ok", "tap Save");
+            Assert.Contains("Qty :  50", screen);
+            Assert.Contains("InvoiceOfflineUpdate alice save 3002", backend.Log);
+
+            screen = device.Do("tap \"Submit Offline Invoice\"");
+            Assert.StartsWith("- GBP-1187  Submitted", screen.Split('\n').First(l => l.StartsWith("- GBP-1187")));
+            screen = device.Do("tap GBP-1187");
+            Assert.Contains("satellite menu: (Info)\n", screen + "\n");
+            Assert.Contains("[Invoice Number: GBP-1187] (read-only)", screen);
+
+            screen = device.Do("back", "tap ACE-20931", "tap Delete");
+            Assert.DoesNotContain("ACE-20931", screen);
+            Assert.Contains("InvoiceOfflineUpdate alice delete 3001", backend.Log);
+            Assert.Equal(-1, backend.Post("InvoiceOfflineDetail", ("AccessToken", backend.TokenOf("alice")), ("InvoiceOfflineId", "3001")).GetProperty("Status").GetInt32());
+        }
+
+        [Fact]
+        public void AttachmentsOpenInTheViewerOrWithAnotherApp()
+        {
+            using var backend = new Backend();
+            using var device = AliceOnOffline(backend);
+
+            Assert.Contains("2 Attachments\nreceipt photo.png\nACE-20931.pdf", device.Do("tap ACE-20931"));
+            Assert.Contains("(image: picture, ", device.Do("tap \"receipt photo.png\""));
+            Assert.Contains("(pdf, 1 page(s): Invoice INV-88101 Total: $512.40)", device.Do("back", "tap ACE-20931.pdf"));
+
+            var screen = device.Do("back", "back", "tap GBP-1187", "tap \"delivery lines.csv\"");
+            Assert.Matches(@"open with another app \(Launch Connection\): file:///.*/Documents/delivery lines\.csv type ''", screen);
+        }
+
+        [Fact]
+        public void PhotosFromTheCameraAndTheGalleryAreUploadedAndListed()
+        {
+            using var backend = new Backend();
+            using var device = AliceOnOffline(backend);
+            device.Do("tap ACE-20931");
+
+            var screen = device.Do("tap \"Add Attachment\"", "tap \"Take a picture\"", "type invoice \"meter reading\"", "tap Attach");
+            Assert.Contains("3 Attachments", screen);
+            Assert.Contains("invoice.jpg", screen);
+            Assert.Contains(backend.Log, l => l.StartsWith("FileUpload alice upload type 3 3001 ") && l.Contains("meter reading.jpg"));
+
+            screen = device.Do("tap \"Add Attachment\"", "tap \"Select a picture\"", "tap Attach");
+            Assert.Contains("4 Attachments", screen);
+            Assert.Contains("IMG_0001.png", screen);
+        }
+    }
+}
