@@ -341,7 +341,7 @@ namespace Procure.Views
 				var request = new CartUpdateRequest(Title)
 				{
 					CartId = SelectedCart.ID,
-					Action = (int)Statuses.CartOrder,
+					Action = (int)Statuses.CartCheckout,
 					R1 = SelectedCart.Reference1,
 					R2 = SelectedCart.Reference2,
 					Details = detailsJson,

@@ -120,6 +120,7 @@ namespace Procure.Views
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            ViewData.UpdateItems(result.Items.Items);
                             HideLoading();
                             MainStack.Children.RemoveAt(0);
                         });

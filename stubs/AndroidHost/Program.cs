@@ -81,13 +81,13 @@ namespace AndroidHost
                     return Field(screen, Arg(1), "entry", t =>
                     {
                         ((InputView)t.Element).Text = Arg(2);
-                        (t.Element as SearchBar)?.SendSearch();
+                        if (Arg(2).Length > 0) (t.Element as SearchBar)?.SendSearch();
                     });
                 case "pick":
                     return Field(screen, Arg(1), "picker", t =>
                     {
                         var picker = (Picker)t.Element;
-                        var index = picker.Items.ToList().FindIndex(i => string.Equals(i?.Trim(), Arg(2), StringComparison.OrdinalIgnoreCase));
+                        var index = picker.Items.ToList().FindIndex(i => string.Equals(Plain(i)?.Trim(), Arg(2), StringComparison.OrdinalIgnoreCase));
                         if (index < 0) throw new ArgumentException($"no item '{Arg(2)}' in the picker: {string.Join(", ", picker.Items)}");
                         picker.SelectedIndex = index;
                     });
@@ -170,8 +170,8 @@ namespace AndroidHost
             var all = targets.ToList();
             Target Match(IEnumerable<Target> within, string wanted)
             {
-                bool Exact(IEnumerable<string> n) => n.Any(s => string.Equals(s?.Trim(), wanted, StringComparison.OrdinalIgnoreCase));
-                bool Contains(IEnumerable<string> n) => n.Any(s => s != null && s.IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
+                bool Exact(IEnumerable<string> n) => n.Any(s => string.Equals(Plain(s)?.Trim(), wanted, StringComparison.OrdinalIgnoreCase));
+                bool Contains(IEnumerable<string> n) => n.Any(s => s != null && Plain(s).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0);
                 return within.FirstOrDefault(t => Exact(names(t))) ?? within.FirstOrDefault(t => Exact(besides(t)))
                     ?? within.FirstOrDefault(t => Contains(names(t))) ?? within.FirstOrDefault(t => Contains(besides(t)));
             }
@@ -200,9 +200,12 @@ namespace AndroidHost
             return parts;
         }
 
+        // Text as typed on a keyboard: the culture's narrow and no-break spaces as plain spaces.
+        static string Plain(string text) => text?.Replace('\u202F', ' ').Replace('\u00A0', ' ');
+
         static void Print(Screen screen)
         {
-            Console.WriteLine(string.Join(Environment.NewLine, screen.Lines));
+            Console.WriteLine(Plain(string.Join(Environment.NewLine, screen.Lines)));
             Console.WriteLine("> ");
             Console.Out.Flush();
         }

@@ -230,11 +230,12 @@ namespace AndroidHost
                 Touch("view", view, null, () => SendTap(view));
         }
 
-        // A horizontal stack shows its children side by side on one line when each fits on one.
+        // A horizontal stack shows its children side by side on one line, unless it holds a list.
         void RenderRow(StackLayout stack, int indent)
         {
             int start = Lines.Count;
-            foreach (var child in stack.Children.ToList()) Render(child, 0);
+            foreach (var child in stack.Children.ToList()) Render(child, indent);
+            if (HoldsList(stack)) return;
             var parts = Lines.Skip(start).ToList();
             Lines.RemoveRange(start, parts.Count);
             if (parts.Count > 0) Add(indent, string.Join("  ", parts.Select(p => p.Trim())));
@@ -258,6 +259,9 @@ namespace AndroidHost
             row = null;
             if (list.IsPullToRefreshEnabled) Targets.Add(new Target { Kind = "refresh", Element = list, Tap = list.BeginRefresh });
         }
+
+        static bool HoldsList(View view)
+            => view is ListView || view is Layout<View> layout && layout.Children.Any(HoldsList) || view is TemplatedView holder && HoldsList(holder.ContentView);
 
         static IEnumerable<View> Ancestors(Element element)
         {

@@ -16,6 +16,7 @@ namespace Procure.Models
         public decimal IncQuantity { get; set; }
         public bool IsSplitGL { get; set; }
         public DateTime PriceExpDate { get; set; }
+        public bool ShowGL => !IsSplitGL;
 
         public string PricePerUnit
         {

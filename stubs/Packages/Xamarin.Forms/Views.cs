@@ -230,7 +230,8 @@ namespace Xamarin.Forms
             get => SelectedIndex < 0 ? null : ItemsSource != null ? ItemsSource[SelectedIndex] : Items[SelectedIndex];
             set => SelectedIndex = ItemsSource != null ? ItemsSource.IndexOf(value) : Items.IndexOf(value as string);
         }
-        public BindingBase ItemDisplayBinding { get; set; }
+        BindingBase itemDisplayBinding;
+        public BindingBase ItemDisplayBinding { get => itemDisplayBinding; set { itemDisplayBinding = value; OnItemsSourceChanged(); } }
         public string Title { get; set; }
         public double FontSize { get; set; }
         public string FontFamily { get; set; }
@@ -241,8 +242,8 @@ namespace Xamarin.Forms
 
         void OnItemsSourceChanged()
         {
-            Items.Clear();
             if (ItemsSource == null) return;
+            Items.Clear();
             var path = (ItemDisplayBinding as Binding)?.Path;
             foreach (var item in ItemsSource)
                 Items.Add(path == null ? item?.ToString() : item?.GetType().GetProperty(path)?.GetValue(item)?.ToString());

@@ -133,6 +133,7 @@ namespace Procure.Views
                 Device.BeginInvokeOnMainThread(() => {
                     App.MDPage.Detail.Navigation.PushAsync(new MasterDataSelectView(mastDbModel => {
                         selectedVendorFacility.Text = mastDbModel.Code;
+                        CartUpdateRequest.VendorFacilityCode = mastDbModel.Code;
                     }, PlaceHolderView.PlaceHolderType.Accounts, Result.VendorFacilityCodes.Cast<MasterDbModel>().ToList(), 0));
                 });
             };
@@ -226,6 +227,7 @@ namespace Procure.Views
                     BindingContext = CartUpdateRequest
                 };
                 contactPicker.SetBinding(Picker.ItemsSourceProperty, "DeliveryDate");
+                contactPicker.SelectedIndexChanged += (sender, args) => CartUpdateRequest.DeliveryDate = Result.Schedules[contactPicker.SelectedIndex];
 
                 StackLayout cutoffDateLine = new StackLayout
                 {

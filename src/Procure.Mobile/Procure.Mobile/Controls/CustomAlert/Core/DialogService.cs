@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -7,7 +8,7 @@ namespace Procure.Controls.CustomDialogs.Services.Imp
 {
     public class DialogService : IDialogService
     {
-        static ProcureBusyPage busyPage;
+        static readonly Stack<ProcureBusyPage> busyPages = new Stack<ProcureBusyPage>();
 
         public Task ShowDialogAsync(string title, string message, string buttonText)
         {
@@ -39,8 +40,9 @@ namespace Procure.Controls.CustomDialogs.Services.Imp
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                busyPage = new ProcureBusyPage(PopupNavigation.Instance);
+                var busyPage = new ProcureBusyPage(PopupNavigation.Instance);
                 busyPage.SetText(text);
+                busyPages.Push(busyPage);
                 PopupNavigation.Instance.PushAsync(busyPage);
             });
             return Task.Run(action);
@@ -50,10 +52,9 @@ namespace Procure.Controls.CustomDialogs.Services.Imp
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (busyPage != null)
+                if (busyPages.Count > 0)
                 {
-                    PopupNavigation.Instance.RemovePageAsync(busyPage);
-                    busyPage = null;
+                    PopupNavigation.Instance.RemovePageAsync(busyPages.Pop());
                 }
             });
             return Task.CompletedTask;
