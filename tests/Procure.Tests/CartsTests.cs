@@ -9,14 +9,6 @@ namespace Procure.Tests
     // Shopping carts, checkout and ordering; recurring orders (issue: carts).
     public class CartsTests
     {
-        static Device AliceOn(Backend backend, string page)
-        {
-            var device = new Device(backend);
-            device.Login();
-            device.Do("menu", $"tap \"{page}\"");
-            return device;
-        }
-
         static string[] Rows(string screen) => screen.Split('\n').Where(l => l.StartsWith("- ")).ToArray();
 
         static JsonElement Cart(Backend backend, long id)
@@ -26,7 +18,7 @@ namespace Procure.Tests
         public void CartsListFollowsTheMySwitchVendorAndFacility()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Shopping Carts");
+            using var device = Device.OnPage(backend, "Shopping Carts");
             Assert.Equal(new[] { "- Alice Johnson  US Foods | Lakeview Care Center  $177.06", "- Alice Johnson  Medline Industries | Northwind Hospital  $1,076.00",
                 "- Alice Johnson  Sysco Foods | Northwind Hospital  $279.65" }, Rows(device.Screen));
 
@@ -40,7 +32,7 @@ namespace Procure.Tests
         public void CartLineQuantityAndGlAreSaved()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Shopping Carts");
+            using var device = Device.OnPage(backend, "Shopping Carts");
 
             var screen = device.Do("tap Medline", "step \"Gauze/Qty\" up", "tap \"Gauze/Change GL\"", "tap 5300-01", "tap Save");
 
@@ -55,7 +47,7 @@ namespace Procure.Tests
         public void CartIsDeletedAfterTheConfirmation()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Shopping Carts");
+            using var device = Device.OnPage(backend, "Shopping Carts");
 
             Assert.Contains("--- alert: ", device.Do("tap \"US Foods\"", "tap Delete"));
             var screen = device.Do("tap Yes");
@@ -69,7 +61,7 @@ namespace Procure.Tests
         public void CheckoutPlacesTheOrderWithTheChosenAccountDeliveryDateAndShipTo()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Shopping Carts");
+            using var device = Device.OnPage(backend, "Shopping Carts");
             var schedules = backend.Post("CartsAction", ("AccessToken", backend.TokenOf("alice")), ("CartId", "4001"), ("Action", "21"))
                 .GetProperty("Result").GetProperty("Schedules");
             var second = schedules[1].GetDateTime().ToString(CultureInfo.GetCultureInfo("en-US")).Replace('\u202F', ' ');
@@ -90,7 +82,7 @@ namespace Procure.Tests
         public void CartNeedingApprovalIsOrderedForApproval()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Shopping Carts");
+            using var device = Device.OnPage(backend, "Shopping Carts");
 
             var screen = device.Do("tap Medline", "tap Checkout");
             Assert.Contains("<Cart Requires Approval>", screen);
@@ -104,7 +96,7 @@ namespace Procure.Tests
         public void RecurringOrdersListFollowsTheSwitchNameAndFacility()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Recurring Orders");
+            using var device = Device.OnPage(backend, "Recurring Orders");
             Assert.Equal(3, Rows(device.Screen).Length);
             Assert.Contains("- Bob Martinez  Lakeview weekly | Lakeview Care Center  $177.06", device.Screen);
 
@@ -120,7 +112,7 @@ namespace Procure.Tests
         public void RecurringOrderIsSavedMadeIntoACartAndDeleted()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Recurring Orders");
+            using var device = Device.OnPage(backend, "Recurring Orders");
 
             var screen = device.Do("tap \"Monday produce\"", "step \"Romaine/Qty\" up", "tap Save");
             Assert.Contains("Romaine Hearts 24 ct | Item :  SYS-22018 | Price/Unit :  31.25/CS | Total :  $156.25 | Qty :  5", screen);

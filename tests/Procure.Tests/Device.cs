@@ -142,6 +142,15 @@ namespace Procure.Tests
             return Screen;
         }
 
+        // A device signed in as the user, on the page the side menu opens under that name.
+        public static Device OnPage(Backend backend, string page, string user = "alice")
+        {
+            var device = new Device(backend);
+            device.Login(user);
+            device.Do("menu", $"tap \"{page}\"");
+            return device;
+        }
+
         public string Login(string user = "alice", string password = null)
             => Do("type Portal fabrikam", $"type \"User Name\" {user}", $"type Password {password ?? user + "123"}", "tap Login");
     }

@@ -7,14 +7,6 @@ namespace Procure.Tests
     // Invoices: lists, receiving updates, details, approve / hold / release, line GLs and the GL budget summary (issue: invoices).
     public class InvoicesTests
     {
-        static Device AliceOn(Backend backend, string page)
-        {
-            var device = new Device(backend);
-            device.Login();
-            device.Do("menu", $"tap \"{page}\"");
-            return device;
-        }
-
         static JsonElement Invoice(Backend backend, string code)
             => backend.Post("Invoices", ("AccessToken", backend.TokenOf("alice")), ("InvoiceId", "0"), ("SearchCode", code), ("SearchType", "0"), ("Page", "1"), ("PageSize", "10"))
                 .GetProperty("Result").GetProperty("Items")[0];
@@ -25,7 +17,7 @@ namespace Procure.Tests
         public void EachListHoldsItsOwnInvoicesAndTheSettingNarrowsThem()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoices");
+            using var device = Device.OnPage(backend, "Invoices");
             Assert.Contains("- INV-4480  $125.82 | Order :  PO-0999  Sac :  $0.00 | Date :  ", device.Screen);
             Assert.Contains("Status :  Needs Approval | Riverside Clinic | US Foods | Recieving Date :", device.Screen);
             Assert.Equal(10, Codes(device.Screen).Length);
@@ -44,7 +36,7 @@ namespace Procure.Tests
         public void ReceivingChangesAreSavedForTheChangedRowsOnly()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoices");
+            using var device = Device.OnPage(backend, "Invoices");
 
             device.Do("date \"INV-4480/Recieving Date\" 2026-12-01", "pick \"INV-4480/Recieving Status\" \"Partially Received\"", "tap Save");
 
@@ -58,7 +50,7 @@ namespace Procure.Tests
         public void DetailsShowLinesAttachmentsApprovalTextAndTheSettingPager()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoice Approvals");
+            using var device = Device.OnPage(backend, "Invoice Approvals");
 
             var screen = device.Do("tap INV-88101");
             Assert.Contains("1 Attachment\nINV-88101.pdf", screen);
@@ -73,7 +65,7 @@ namespace Procure.Tests
         public void ApproveHoldAndReleaseLeaveThePageWithTheNewState()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoice Approvals");
+            using var device = Device.OnPage(backend, "Invoice Approvals");
 
             var screen = device.Do("tap INV-88101", "tap Approve");
             Assert.Equal(new[] { "INV-88102" }, Codes(screen));
@@ -91,7 +83,7 @@ namespace Procure.Tests
         public void ChangedLineGlsAreSaved()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoice Approvals");
+            using var device = Device.OnPage(backend, "Invoice Approvals");
 
             device.Do("tap INV-88101", "tap \"Rice/Change GL\"", "tap 5200-02", "tap Save");
 
@@ -105,7 +97,7 @@ namespace Procure.Tests
         public void GlSumOfAnInvoiceAndOfAnOrderLine()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoice Approvals");
+            using var device = Device.OnPage(backend, "Invoice Approvals");
 
             var screen = device.Do("tap INV-88101", "tap \"GL Sum\"", "tap Dietary");
             Assert.Contains("- 5100-02  Food - Raw | Lakeview Care Center  Total :  $243.30 | Budget this period :  $12,000.00", screen);
@@ -121,7 +113,7 @@ namespace Procure.Tests
         public void StatusHistoryOfAnInvoiceAndOfALine()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Invoices");
+            using var device = Device.OnPage(backend, "Invoices");
 
             Assert.Contains("On Hold  ", device.Do("tap \"INV-7702/View\""));
             Assert.Contains("Waiting for credit memo on two gowns.", device.Do("tap Notes"));

@@ -7,14 +7,6 @@ namespace Procure.Tests
     // Offline invoice entry: search, create, edit, items, save, submit, delete; attachments and photos (issue: offline).
     public class OfflineTests
     {
-        static Device AliceOnOffline(Backend backend)
-        {
-            var device = new Device(backend);
-            device.Login();
-            device.Do("menu", "tap \"Offline Invoice Entry\"");
-            return device;
-        }
-
         static string[] Codes(string screen) => screen.Split('\n').Where(l => l.StartsWith("- ")).Select(l => l.Substring(2).Split(' ')[0]).ToArray();
 
         static string Offline(Backend backend, long id)
@@ -24,7 +16,7 @@ namespace Procure.Tests
         public void ListSearchesByNumberDatesAndPages()
         {
             using var backend = new Backend();
-            using var device = AliceOnOffline(backend);
+            using var device = Device.OnPage(backend, "Offline Invoice Entry");
             Assert.Contains("- GBP-1187  Entry | Date :  " + DateTime.Today.AddDays(-12).ToString("M/d/yyyy") + "  Total: $117.00 | Riverside Clinic | Green Bay Produce", device.Screen);
             Assert.Equal(10, Codes(device.Screen).Length);
 
@@ -39,7 +31,7 @@ namespace Procure.Tests
         public void NewOfflineInvoiceIsSavedWithItsItemsAndTotal()
         {
             using var backend = new Backend();
-            using var device = AliceOnOffline(backend);
+            using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
             device.Do("tap \"Add Offline Invoice\"", "type \"Invoice Number\" GBP-2001", "tap Vendor");
             Assert.Equal(new[] { "ACE", "GBP" }, Codes(device.Screen));
@@ -65,7 +57,7 @@ namespace Procure.Tests
         public void SavingWithoutNumberOrVendorShowsTheMessageAndSendsNothing()
         {
             using var backend = new Backend();
-            using var device = AliceOnOffline(backend);
+            using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
             var screen = device.Do("tap \"Add Offline Invoice\"", "tap Save");
             Assert.Contains("Invoice Number can not be empty", screen);
@@ -81,7 +73,7 @@ namespace Procure.Tests
         public void EditSubmitAndDeleteEntries()
         {
             using var backend = new Backend();
-            using var device = AliceOnOffline(backend);
+            using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
             var screen = device.Do("tap GBP-1187", "tap Tomatoes", "type Quantity 50", "tap ok", "tap Save");
             Assert.Contains("Qty :  50", screen);
@@ -103,7 +95,7 @@ namespace Procure.Tests
         public void AttachmentsOpenInTheViewerOrWithAnotherApp()
         {
             using var backend = new Backend();
-            using var device = AliceOnOffline(backend);
+            using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
             Assert.Contains("2 Attachments\nreceipt photo.png\nACE-20931.pdf", device.Do("tap ACE-20931"));
             Assert.Contains("(image: picture, ", device.Do("tap \"receipt photo.png\""));
@@ -117,7 +109,7 @@ namespace Procure.Tests
         public void PhotosFromTheCameraAndTheGalleryAreUploadedAndListed()
         {
             using var backend = new Backend();
-            using var device = AliceOnOffline(backend);
+            using var device = Device.OnPage(backend, "Offline Invoice Entry");
             device.Do("tap ACE-20931");
 
             var screen = device.Do("tap \"Add Attachment\"", "tap \"Take a picture\"", "type invoice \"meter reading\"", "tap Attach");

@@ -7,14 +7,6 @@ namespace Procure.Tests
     // Orders and order approvals: browse, details, approve or deny, edit lines, GL codes, status history (issue: orders).
     public class OrdersTests
     {
-        static Device AliceOn(Backend backend, string page)
-        {
-            var device = new Device(backend);
-            device.Login();
-            device.Do("menu", $"tap \"{page}\"");
-            return device;
-        }
-
         static JsonElement Order(Backend backend, string user, long id)
             => backend.Post("Orders", ("AccessToken", backend.TokenOf(user)), ("OrderId", id.ToString()), ("Page", "1"), ("PageSize", "10")).GetProperty("Result");
 
@@ -26,7 +18,7 @@ namespace Procure.Tests
         public void OrdersListSearchesAndPages()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Orders");
+            using var device = Device.OnPage(backend, "Orders");
 
             Assert.Contains("- PO-1001  $554.13 | ", device.Screen);
             Assert.Contains("Needs Approval | Sysco Foods | Northwind Hospital |", device.Screen);
@@ -49,7 +41,7 @@ namespace Procure.Tests
         public void OrderApprovalsListsOnlyMyQueueAndPullToRefreshReloads()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Order Approvals");
+            using var device = Device.OnPage(backend, "Order Approvals");
 
             var rows = device.Screen.Split('\n').Where(l => l.StartsWith("- PO-")).ToList();
             Assert.Equal(new[] { "PO-1003", "PO-1001", "PO-1002" }, rows.Select(r => r.Substring(2, 7)));
@@ -63,7 +55,7 @@ namespace Procure.Tests
         public void OrderDetailsListLinesAndApprovalText()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Order Approvals");
+            using var device = Device.OnPage(backend, "Order Approvals");
 
             var screen = device.Do("tap PO-1001");
             Assert.Contains("- Romaine Hearts 24 ct | Item :  SYS-22018 | Price/Unit :  $31.25 | Total :  $187.50 | Qty :  6  {- 6 +} | GL Code :  5100-01  <Change GL>", screen);
@@ -75,7 +67,7 @@ namespace Procure.Tests
         public void ApproveAndDenyLeaveTheQueue()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Order Approvals");
+            using var device = Device.OnPage(backend, "Order Approvals");
 
             var screen = device.Do("tap PO-1001", "tap Approve");
             Assert.Contains("toast: Order Approved!", screen);
@@ -94,7 +86,7 @@ namespace Procure.Tests
         public void SavingSendsOnlyChangedLinesWithNewQuantityAndGl()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Order Approvals");
+            using var device = Device.OnPage(backend, "Order Approvals");
             device.Do("tap PO-1001", "step \"Romaine/Qty\" up");
             Assert.Contains("- 5200-01 | Medical Supplies", device.Do("tap \"Romaine/Change GL\""));
             device.Do("tap 5200-01");
@@ -112,7 +104,7 @@ namespace Procure.Tests
         public void StatusHistoryAndNotesOfAnOrderAndALine()
         {
             using var backend = new Backend();
-            using var device = AliceOn(backend, "Order Approvals");
+            using var device = Device.OnPage(backend, "Order Approvals");
 
             Assert.Contains("Created  ", device.Do("tap \"PO-1001/View\""));
             Assert.Contains("Over the weekly food limit.", device.Do("tap Notes"));

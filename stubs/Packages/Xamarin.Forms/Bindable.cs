@@ -18,11 +18,11 @@ namespace Xamarin.Forms
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
 
-        public string PropertyName { get; private set; }
-        public Type ReturnType { get; private set; }
-        public Type DeclaringType { get; private set; }
-        public object DefaultValue { get; private set; }
-        public BindingMode DefaultBindingMode { get; private set; }
+        internal string PropertyName { get; private set; }
+        internal Type ReturnType { get; private set; }
+        internal Type DeclaringType { get; private set; }
+        internal object DefaultValue { get; private set; }
+        internal BindingMode DefaultBindingMode { get; private set; }
         internal BindingPropertyChangedDelegate Changed;
         internal CoerceValueDelegate Coerce;
 
@@ -136,16 +136,16 @@ namespace Xamarin.Forms
 
     public abstract class BindingBase
     {
-        public BindingMode Mode { get; set; }
-        public string StringFormat { get; set; }
+        internal BindingMode Mode { get; set; }
+        internal string StringFormat { get; set; }
     }
 
     public sealed class Binding : BindingBase
     {
-        public string Path { get; set; }
-        public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
-        public object Source { get; set; }
+        internal string Path { get; set; }
+        internal IValueConverter Converter { get; set; }
+        internal object ConverterParameter { get; set; }
+        internal object Source { get; set; }
 
         public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null,
             string stringFormat = null, object source = null)

@@ -11,10 +11,10 @@ namespace Xamarin.Forms
 {
     public struct Color
     {
-        public double R { get; }
-        public double G { get; }
-        public double B { get; }
-        public double A { get; }
+        internal double R { get; }
+        internal double G { get; }
+        internal double B { get; }
+        internal double A { get; }
 
         Color(double r, double g, double b, double a) { R = r; G = g; B = b; A = a; }
 
@@ -49,7 +49,7 @@ namespace Xamarin.Forms
 
     public struct Thickness
     {
-        public double Left, Top, Right, Bottom;
+        internal double Left, Top, Right, Bottom;
         public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
         public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
@@ -57,16 +57,16 @@ namespace Xamarin.Forms
 
     public struct Rectangle
     {
-        public double X, Y, Width, Height;
+        internal double X, Y, Width, Height;
         public Rectangle(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
     }
 
-    public enum LayoutAlignment { Start, Center, End, Fill }
+    internal enum LayoutAlignment { Start, Center, End, Fill }
 
     public struct LayoutOptions
     {
-        public LayoutAlignment Alignment { get; }
-        public bool Expands { get; }
+        internal LayoutAlignment Alignment { get; }
+        internal bool Expands { get; }
         LayoutOptions(LayoutAlignment alignment, bool expands) { Alignment = alignment; Expands = expands; }
 
         public static LayoutOptions Start => new LayoutOptions(LayoutAlignment.Start, false);
@@ -107,7 +107,7 @@ namespace Xamarin.Forms
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
-        public string OldTextValue { get; }
+        internal string OldTextValue { get; }
         public string NewTextValue { get; }
     }
 
@@ -120,21 +120,21 @@ namespace Xamarin.Forms
     public class ValueChangedEventArgs : EventArgs
     {
         public ValueChangedEventArgs(double oldValue, double newValue) { OldValue = oldValue; NewValue = newValue; }
-        public double OldValue { get; }
+        internal double OldValue { get; }
         public double NewValue { get; }
     }
 
     public class DateChangedEventArgs : EventArgs
     {
         public DateChangedEventArgs(DateTime oldDate, DateTime newDate) { OldDate = oldDate; NewDate = newDate; }
-        public DateTime OldDate { get; }
+        internal DateTime OldDate { get; }
         public DateTime NewDate { get; }
     }
 
     public class ItemTappedEventArgs : EventArgs
     {
         public ItemTappedEventArgs(object group, object item) { Group = group; Item = item; }
-        public object Group { get; }
+        internal object Group { get; }
         public object Item { get; }
     }
 

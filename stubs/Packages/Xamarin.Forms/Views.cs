@@ -303,15 +303,15 @@ namespace Xamarin.Forms
         public static implicit operator ImageSource(string source) => FromFile(source);
     }
 
-    public sealed class FileImageSource : ImageSource
+    internal sealed class FileImageSource : ImageSource
     {
-        public string File { get; set; }
+        internal string File { get; set; }
         public override string ToString() => File;
     }
 
-    public class StreamImageSource : ImageSource
+    internal sealed class StreamImageSource : ImageSource
     {
-        public Func<Stream> Stream { get; set; }
+        internal Func<Stream> Stream { get; set; }
         public override string ToString() => $"picture, {Stream().Length} bytes";
     }
 
@@ -326,7 +326,7 @@ namespace Xamarin.Forms
         public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
     }
 
-    public class UrlWebViewSource : WebViewSource
+    internal sealed class UrlWebViewSource : WebViewSource
     {
         public string Url { get; set; }
     }
