@@ -68,8 +68,6 @@ namespace Xamarin.Forms
 
         public void SetValue(BindableProperty property, object value) => SetValueCore(property, value, false);
 
-        internal bool IsSet(BindableProperty property) => values.ContainsKey(property);
-
         internal void SetValueCore(BindableProperty property, object value, bool fromBinding)
         {
             if (property == BindingContextProperty) contextSetByUser = true;

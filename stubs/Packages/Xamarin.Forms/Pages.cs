@@ -160,7 +160,6 @@ namespace Xamarin.Forms
         public NavigationPage(Page root) { stack.Add(root); Adopt(root); }
 
         internal Page CurrentPage => stack.Last();
-        internal int Depth => stack.Count;
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(stack);
         internal override Page Shown => CurrentPage.Shown;
 

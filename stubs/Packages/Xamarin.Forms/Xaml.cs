@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms.Xaml (4.x): builds a view's element tree from its embedded .xaml at run time.
 using System;
-using System.Collections;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
