@@ -125,8 +125,8 @@ namespace Telerik.XamarinForms.Primitives
     public class AccordionItem : View
     {
         View header, content;
-        public View Header { get => header; set { Release(header); header = value; Adopt(value); } }
-        public View Content { get => content; set { Release(content); content = value; Adopt(value); } }
+        public View Header { get => header; set => Replace(ref header, value); }
+        public View Content { get => content; set => Replace(ref content, value); }
         public string HeaderText { get; set; }
         public bool IsExpanded { get; set; }
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(header).Append(content);
@@ -143,7 +143,7 @@ namespace Telerik.XamarinForms.Primitives
     public class RadExpander : View
     {
         View content;
-        public View Content { get => content; set { Release(content); content = value; Adopt(value); } }
+        public View Content { get => content; set => Replace(ref content, value); }
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(content);
     }
 }

@@ -264,6 +264,9 @@ namespace Xamarin.Forms
 
         internal void Adopt(Element child) { if (child != null) child.Parent = this; }
         internal void Release(Element child) { if (child != null && child.Parent == this) child.Parent = null; }
+
+        // Puts a child in a one-child slot (Content, View, Detail...), releasing the one it held.
+        internal void Replace<T>(ref T slot, T child) where T : Element { Release(slot); slot = child; Adopt(child); }
     }
 
     public static class NameScopeExtensions

@@ -29,7 +29,7 @@ namespace Xamarin.Forms
         public View View
         {
             get => view;
-            set { Release(view); view = value; Adopt(value); }
+            set => Replace(ref view, value);
         }
         internal override IEnumerable<Element> LogicalChildren => new Element[] { view };
     }

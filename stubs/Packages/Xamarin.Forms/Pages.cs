@@ -21,9 +21,7 @@ namespace Xamarin.Forms
             set
             {
                 if (Running) mainPage?.SendDisappearing();
-                Release(mainPage);
-                mainPage = value;
-                Adopt(value);
+                Replace(ref mainPage, value);
                 if (Running) value?.SendAppearing();
             }
         }
@@ -122,7 +120,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get => content;
-            set { Release(content); content = value; Adopt(value); }
+            set => Replace(ref content, value);
         }
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(content);
     }
@@ -205,13 +203,13 @@ namespace Xamarin.Forms
         public Page Master
         {
             get => master;
-            set { Replace(ref master, value); }
+            set { SwapPage(ref master, value); }
         }
 
         public Page Detail
         {
             get => detail;
-            set { Replace(ref detail, value); }
+            set { SwapPage(ref detail, value); }
         }
 
         public bool IsPresented
@@ -220,12 +218,10 @@ namespace Xamarin.Forms
             set { presented = value; OnPropertyChanged(); }
         }
 
-        void Replace(ref Page field, Page value)
+        void SwapPage(ref Page field, Page value)
         {
             if (HasAppeared) field?.SendDisappearing();
-            Release(field);
-            field = value;
-            Adopt(value);
+            Replace(ref field, value);
             if (HasAppeared) value?.SendAppearing();
         }
 

@@ -122,7 +122,7 @@ namespace Xamarin.Forms
         internal View ContentView
         {
             get => content;
-            set { Release(content); content = value; Adopt(value); }
+            set => Replace(ref content, value);
         }
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(content);
     }
