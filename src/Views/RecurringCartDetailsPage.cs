@@ -78,7 +78,7 @@ namespace Procure.Views
             MainListView.BindingContext = ViewData;
             MainListView.SetBinding(ListView.ItemsSourceProperty, "List");
             MainListView.SetBinding(ListView.RefreshCommandProperty, "LoadCommand");
-            MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.TwoWay);
+            MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.OneWay);
 
             if (MainStack.Children.Contains(PlaceHolder))
             {

@@ -3,11 +3,14 @@
 // standard input, one a line (see README). The device's storage is $HOME/Documents.
 using System;
 using System.Collections.Generic;
+using DiagnosticListener = System.Diagnostics.DiagnosticListener;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Diagnostics.Metrics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
 using System.Threading;
@@ -23,12 +26,14 @@ namespace AndroidHost
         static Activity activity;
         static FirebaseMessagingService pushService;
         static int activeRequests;
+        static volatile bool offline;
 
         static int Main()
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = new CultureInfo("en-US");
             SynchronizationContext.SetSynchronizationContext(new MainLoopSynchronizationContext());
             WatchHttp();
+            CutHttpWhileOffline();
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create));
 
             var app = typeof(Procure.App).Assembly;
@@ -113,7 +118,8 @@ namespace AndroidHost
                     list.Tap();
                     return null;
                 case "network":
-                    Xamarin.Essentials.Connectivity.Change(Arg(1) == "on");
+                    offline = Arg(1) != "on";
+                    Xamarin.Essentials.Connectivity.Change(!offline);
                     return null;
                 case "token":
                     NewToken(Arg(1));
@@ -238,5 +244,28 @@ namespace AndroidHost
             listener.SetMeasurementEventCallback<long>((instrument, value, tags, state) => Interlocked.Add(ref activeRequests, (int)value));
             listener.Start();
         }
+
+        // While the network is off, each HTTP request the app starts fails as on a phone with no connection.
+        static void CutHttpWhileOffline()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(source =>
+            {
+                if (source.Name == "HttpHandlerDiagnosticListener")
+                    source.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (offline && e.Key.EndsWith(".Start"))
+                            throw new HttpRequestException("Network is unreachable", new SocketException((int)SocketError.NetworkUnreachable));
+                    }));
+            }));
+        }
+    }
+
+    sealed class Observer<T> : IObserver<T>
+    {
+        readonly Action<T> next;
+        public Observer(Action<T> next) { this.next = next; }
+        public void OnNext(T value) => next(value);
+        public void OnError(Exception error) { }
+        public void OnCompleted() { }
     }
 }

@@ -214,7 +214,8 @@ namespace AndroidHost
                     }
                     return;
                 case RadExpander expander:
-                    Render(expander.Content, indent);
+                    Render(expander.Header, indent);
+                    if (expander.IsExpanded) Render(expander.Content, indent);
                     return;
                 case TemplatedView holder:
                     Render(holder.ContentView, indent);

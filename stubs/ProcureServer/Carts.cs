@@ -131,8 +131,6 @@ public static partial class Api
     {
         int action = r.I("Action");
         var c = Db.Carts.FirstOrDefault(x => x.ID == r.L("CartId"));
-        // the unmended client asks for checkout data with Action 22 and no order choices
-        if (action == CartOrder && r.T("FutureDate") == null && r.S("VendorFacilityCode") == null) action = CartCheckout;
         var act = action switch { CartSave => "save", CartDelete => "delete", CartCheckout => "checkout", CartOrder => "order", _ => "action " + action } + " " + r.L("CartId");
         if (c == null) return Err(-1, "Cart not found.", null, act);
         if (action == CartDelete)

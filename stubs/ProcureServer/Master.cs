@@ -81,7 +81,7 @@ public static partial class Api
                 {
                     Code = gl?.Gl ?? "", Name = gl?.Name ?? "No GL", Facility = Db.Fac(gl?.FacilityID ?? 0)?.Name ?? "",
                     Total = Money(amt + tax + sacAmt), ItemAmt = Money(amt), Tax = Money(tax), SacAmt = Money(sacAmt), SacTax = Money(0),
-                    BudgetThisPeriod = Money(gl?.Budget ?? 0), PurchasesThisPeriod = Money(gl?.Spent ?? 0), BudgetPercent = Db.Pct(g.Key, amt),
+                    BudgetThisPeriod = Money(gl?.Budget ?? 0), PurchasesThisPeriod = Money((gl?.Spent ?? 0) + amt), BudgetPercent = Db.Pct(g.Key, amt),
                     Gl = gl?.Gl ?? "", GlId = g.Key, ProductId = 0, GlGroupId = 0, OgId = 0, FacilityID = gl?.FacilityID ?? 0
                 }
             };

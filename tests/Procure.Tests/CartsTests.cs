@@ -34,7 +34,9 @@ namespace Procure.Tests
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Shopping Carts");
 
-            var screen = device.Do("tap Medline", "step \"Gauze/Qty\" up", "tap \"Gauze/Change GL\"", "tap 5300-01", "tap Save");
+            device.Do("tap Medline", "refresh");
+            Assert.Equal(2, backend.Log.Count(l => l == "Carts alice detail 4002"));
+            var screen = device.Do("step \"Gauze/Qty\" up", "tap \"Gauze/Change GL\"", "tap 5300-01", "tap Save");
 
             Assert.Contains("- Gauze Sponge 4x4 (200/pk) | Item :  MED-NON2573 | Price/Unit :  12.4/PK | Total :  $508.40 | Qty :  41", screen);
             Assert.Contains("GL Code :  5300-01", screen);
@@ -114,7 +116,9 @@ namespace Procure.Tests
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Recurring Orders");
 
-            var screen = device.Do("tap \"Monday produce\"", "step \"Romaine/Qty\" up", "tap Save");
+            device.Do("tap \"Monday produce\"", "refresh");
+            Assert.Equal(2, backend.Log.Count(l => l == "RecurringCarts alice detail 5001"));
+            var screen = device.Do("step \"Romaine/Qty\" up", "tap Save");
             Assert.Contains("Romaine Hearts 24 ct | Item :  SYS-22018 | Price/Unit :  31.25/CS | Total :  $156.25 | Qty :  5", screen);
             Assert.Contains("RecurringCartsAction alice save 5001", backend.Log);
 

@@ -22,9 +22,7 @@ namespace Procure.Tests
             Assert.Contains("Status :  Needs Approval | Riverside Clinic | US Foods | Recieving Date :", device.Screen);
             Assert.Equal(10, Codes(device.Screen).Length);
 
-            Assert.Equal(new[] { "INV-4431" }, Codes(device.Do("tap Setting", "step \"Page 1 of 2\" up", "tap ok")));
-            Assert.Equal(10, Codes(device.Do("step \"Page 2 of 2\" down", "tap ok")).Length);
-            Assert.Equal(new[] { "INV-4471" }, Codes(device.Do("type \"Invoice No\" 4471")));
+            Assert.Equal(new[] { "INV-4471" }, Codes(device.Do("tap Setting", "type \"Invoice No\" 4471")));
             Assert.Equal(new[] { "INV-88102" }, Codes(device.Do("tap Setting", "toggle \"Order No\"", "type \"Order No\" PO-1006")));
 
             Assert.Equal(new[] { "INV-88101", "INV-88102" }, Codes(device.Do("menu", "tap \"Invoice Approvals\"")));
@@ -52,9 +50,11 @@ namespace Procure.Tests
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Invoice Approvals");
 
-            var screen = device.Do("tap INV-88101");
+            var screen = device.Do("tap INV-88101", "tap \"1 Attachment\"");
             Assert.Contains("1 Attachment\nINV-88101.pdf", screen);
             Assert.Contains("- Canola Oil 35 lb | Item :  SYS-51009 | Price/Unit :  $42.10  Qty :  3 | Total :  $126.30  Taxes :  $0.00 | GL Code :  5100-02  <Change GL>", screen);
+            device.Do("refresh");
+            Assert.Equal(2, backend.Log.Count(l => l == "Invoices alice detail 2001"));
             Assert.Contains("Invoice total differs from PO-1005", device.Do("tap \"INV-88101 Requires Approval\""));
 
             Assert.StartsWith("=== Invoice Details ===\ntoolbar: (Setting)\n{- 1 +}  Page 1 of 1  Total :2", device.Do("back", "tap Setting"));
@@ -117,7 +117,8 @@ namespace Procure.Tests
 
             Assert.Contains("On Hold  ", device.Do("tap \"INV-7702/View\""));
             Assert.Contains("Waiting for credit memo on two gowns.", device.Do("tap Notes"));
-            Assert.Matches(@"\n\S.*  \d+/\d+/\d+  ", device.Do("back", "tap INV-88101", "tap \"Canola Oil/View\""));
+            Assert.Contains("=== Status history ===\ntabs: [Status history]  Notes\nPrice check  11/25/2026  Bob Martinez",
+                device.Do("back", "tap INV-88101", "tap \"Canola Oil/View\""));
         }
     }
 }

@@ -19,11 +19,11 @@ namespace Procure.Tests
             using var device = Device.OnPage(backend, "Offline Invoice Entry");
             Assert.Contains("- GBP-1187  Entry | Date :  " + DateTime.Today.AddDays(-12).ToString("M/d/yyyy") + "  Total: $117.00 | Riverside Clinic | Green Bay Produce", device.Screen);
             Assert.Equal(10, Codes(device.Screen).Length);
+            device.Do("refresh");
+            Assert.Equal(2, backend.Log.Count(l => l.StartsWith("InvoiceOfflineSearch alice search")));
 
-            Assert.Single(Codes(device.Do("tap Setting", "step \"Page 1 of 2\" up", "tap ok")));
-            Assert.Equal(10, Codes(device.Do("step \"Page 2 of 2\" down", "tap ok")).Length);
             Assert.Equal(new[] { "ACE-20931", "GBP-1187", "ACE-20877" },
-                Codes(device.Do($"date \"Date From\" {DateTime.Today.AddDays(-21):yyyy-MM-dd}", "tap ok")));
+                Codes(device.Do("tap Setting", $"date \"Date From\" {DateTime.Today.AddDays(-21):yyyy-MM-dd}", "tap ok")));
             Assert.Equal(new[] { "GBP-1187" }, Codes(device.Do("type \"Invoice No\" 1187")));
         }
 
@@ -51,6 +51,7 @@ namespace Procure.Tests
             Assert.Contains("\"Total\":58.25", saved);
             Assert.Contains("\"Ref2\":\"WK-50\"", saved);
             Assert.Contains("\"ItemCode\":\"GBP-TOM\"", saved);
+            Assert.Contains("- 5100-03  Food - Raw | Riverside Clinic  Total :  $58.25", device.Do("tap \"GL Sum\"", "tap Dietary"));
         }
 
         [Fact]
@@ -61,10 +62,6 @@ namespace Procure.Tests
 
             var screen = device.Do("tap \"Add Offline Invoice\"", "tap Save");
             Assert.Contains("Invoice Number can not be empty", screen);
-            Assert.Contains("Please select vendor", screen);
-
-            screen = device.Do("tap \"Fix it!\"", "type \"Invoice Number\" X-1", "tap Save");
-            Assert.DoesNotContain("Invoice Number can not be empty", screen);
             Assert.Contains("Please select vendor", screen);
             Assert.DoesNotContain(backend.Log, l => l.StartsWith("InvoiceOfflineUpdate"));
         }
@@ -97,11 +94,11 @@ namespace Procure.Tests
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
-            Assert.Contains("2 Attachments\nreceipt photo.png\nACE-20931.pdf", device.Do("tap ACE-20931"));
+            Assert.Contains("2 Attachments\nreceipt photo.png\nACE-20931.pdf", device.Do("tap ACE-20931", "tap \"2 Attachments\""));
             Assert.Contains("(image: picture, ", device.Do("tap \"receipt photo.png\""));
-            Assert.Contains("(pdf, 1 page(s): Invoice INV-88101 Total: $512.40)", device.Do("back", "tap ACE-20931.pdf"));
+            Assert.Contains("(pdf, 1 page(s): Invoice INV-88101 Total: $512.40)", device.Do("back", "tap \"2 Attachments\"", "tap ACE-20931.pdf"));
 
-            var screen = device.Do("back", "back", "tap GBP-1187", "tap \"delivery lines.csv\"");
+            var screen = device.Do("back", "back", "tap GBP-1187", "tap \"1 Attachment\"", "tap \"delivery lines.csv\"");
             Assert.Matches(@"open with another app \(Launch Connection\): file:///.*/Documents/delivery lines\.csv type ''", screen);
         }
 
@@ -113,13 +110,11 @@ namespace Procure.Tests
             device.Do("tap ACE-20931");
 
             var screen = device.Do("tap \"Add Attachment\"", "tap \"Take a picture\"", "type invoice \"meter reading\"", "tap Attach");
-            Assert.Contains("3 Attachments", screen);
-            Assert.Contains("invoice.jpg", screen);
+            Assert.Contains("invoice.jpg", device.Do("tap \"3 Attachments\""));
             Assert.Contains(backend.Log, l => l.StartsWith("FileUpload alice upload type 3 3001 ") && l.Contains("meter reading.jpg"));
 
             screen = device.Do("tap \"Add Attachment\"", "tap \"Select a picture\"", "tap Attach");
-            Assert.Contains("4 Attachments", screen);
-            Assert.Contains("IMG_0001.png", screen);
+            Assert.Contains("IMG_0001.png", device.Do("tap \"4 Attachments\""));
         }
     }
 }

@@ -60,6 +60,8 @@ namespace Procure.Tests
             var screen = device.Do("tap PO-1001");
             Assert.Contains("- Romaine Hearts 24 ct | Item :  SYS-22018 | Price/Unit :  $31.25 | Total :  $187.50 | Qty :  6  {- 6 +} | GL Code :  5100-01  <Change GL>", screen);
             Assert.Matches(@"pie chart: [\d.]+%", screen);
+            device.Do("refresh");
+            Assert.Equal(2, backend.Log.Count(l => l == "Orders alice detail 1001"));
             Assert.Contains("exceeds the weekly food limit of $500.00", device.Do("tap \"PO-1001 Requires Approval\""));
         }
 
@@ -123,6 +125,7 @@ namespace Procure.Tests
 
             var screen = device.Do("menu", "tap \"Order Approvals\"", "tap PO-1008");
 
+            Assert.Contains("- Whole Milk 1 gal | Item :  USF-3312 | Price/Unit :  $3.89 | Total :  $46.68 | Qty :  12 | GL Code :  5100-02 |", screen);
             Assert.Contains("satellite menu: (Info)\n", screen + "\n");
             Assert.DoesNotContain("Approve)", screen);
             Assert.DoesNotContain("<Change GL>", screen);

@@ -35,7 +35,7 @@ namespace Procure.Tests
         }
 
         [Fact]
-        public void WrongPasswordAndEmptyUserNameShowTheServersMessageAndStayOnLogin()
+        public void WrongPasswordOrSsoKeyShowTheServersMessageAndTheLoginTabStillSendsItsPassword()
         {
             using var backend = new Backend();
             using var device = new Device(backend);
@@ -44,9 +44,9 @@ namespace Procure.Tests
             Assert.Contains("Invalid user name or password.", screen);
             Assert.Contains("=== Login ===", screen);
 
-            screen = device.Do("tap Ok", "type \"User Name\" \"\"", "tap Login");
-            Assert.Contains("Invalid user name or password.", screen);
-            Assert.Contains("=== Login ===", device.Do("tap Ok"));
+            device.Do("tap Ok", "type Password alice123", "tap \"tab:Single Sign on\"", "type \"SSO Key\" SSO-WRONG");
+            Assert.Contains("Invalid single sign-on key.", device.Do("tap Login"));
+            Assert.Contains("=== Dashboard ===", device.Do("tap Ok", "tap \"tab:Login\"", "tap Login"));
         }
 
         [Fact]
@@ -96,28 +96,30 @@ namespace Procure.Tests
         }
 
         [Fact]
-        public void OldVersionScreenAsksTheDeviceToOpenTheDownload()
+        public void OldVersionScreenAsksTheDeviceToOpenTheDownloadAndItsMenuLeadsBackToLogin()
         {
             using var backend = new Backend("--ProcureVersion 4.0");
             using var device = new Device(backend);
 
             Assert.Contains("<Please Download New Version>", device.Login());
             Assert.Contains("open in the browser: https://downloads.example/procure.apk", device.Do("tap \"Please Download New Version\""));
+            Assert.Contains("=== Login ===", device.Do("menu", "tap Login"));
         }
 
         [Fact]
-        public void ConnectivityWarnings()
+        public void NetworkOffWarnsAndFailsRequestsUntilItIsBackOn()
         {
             using var backend = new Backend();
             using var device = new Device(backend);
             Assert.Contains("You aren't connected to the internet!", device.Do("network off"));
-            device.Do("tap Ok", "network on");
 
-            backend.Dispose();
+            device.Do("tap Ok");
             var screen = device.Login();
-
             Assert.Contains("Hang tight, Procure is trying to connect.", screen);
             Assert.Contains("=== Login ===", screen);
+            Assert.DoesNotContain(backend.Log, l => l.StartsWith("login"));
+
+            Assert.Contains("=== Dashboard ===", device.Do("tap Ok", "network on", "tap Login"));
         }
     }
 }

@@ -147,6 +147,10 @@ namespace Procure
                     });
                     Cache.Instance.CurrentPageName = PageNames.Login;
                     break;
+                case "Login":
+                    Cache.Instance.CurrentPageName = PageNames.Login;
+                    App.MDPage.Detail = new NavigationPage(new LoginPage());
+                    break;
                 case "Dashboard":
                 case "Announcements":
                     App.MDPage.Detail = new NavigationPage(new DashboardPage());

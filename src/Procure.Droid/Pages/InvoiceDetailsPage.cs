@@ -111,7 +111,7 @@ namespace Procure
             this.MainListView.BindingContext = ViewData;
             this.MainListView.SetBinding(ListView.ItemsSourceProperty, $"List");
             this.MainListView.SetBinding(ListView.RefreshCommandProperty, $"LoadCommand");
-            this.MainListView.SetBinding(ListView.IsRefreshingProperty, $"IsBusy", BindingMode.TwoWay);
+            this.MainListView.SetBinding(ListView.IsRefreshingProperty, $"IsBusy", BindingMode.OneWay);
             if (MainStack.Children.Contains(PlaceHolder))
             {
                 MainStack.Children.Remove(PlaceHolder);

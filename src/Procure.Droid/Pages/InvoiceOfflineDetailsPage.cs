@@ -604,7 +604,7 @@ namespace Procure
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    App.MDPage.Detail.Navigation.PushAsync(new GLSumPage(GLSumType.OfflineInvoice, Cache.Instance.SelectedID));
+                    App.MDPage.Detail.Navigation.PushAsync(new GLSumPage(GLSumType.OfflineInvoice, Result.ID));
                 });
             };
 

@@ -75,6 +75,7 @@ namespace Procure.Views
                 page.ShowLoading("Logging in..", () =>
                 {
                     loginData.LoginData.IsSSO = false;
+                    loginData.LoginData.Pasword = passwordEntry.Text;
                     loginData.LoginData.RememberMe = rememberMeSwitch.Value;
                     Cache.Instance.Request = loginData.LoginData;
                     if (Cache.Instance.Request.RememberMe)

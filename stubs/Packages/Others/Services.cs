@@ -1,4 +1,4 @@
-// Stand-ins for the phone-side services the app uses: Microsoft.AppCenter (accepts and records), Xamarin.Essentials
+// Stand-ins for the phone-side services the app uses: Microsoft.AppCenter (accepts and prints errors), Xamarin.Essentials
 // (device info, connectivity, launcher), Plugin.Media (camera and gallery hand back a picture), SatelliteMenu,
 // AndroidHUD toasts, Firebase messaging, Azure notification hubs and AsNum.XFControls.
 using System;
@@ -15,9 +15,7 @@ namespace Microsoft.AppCenter
 {
     public class AppCenter
     {
-        internal static readonly List<string> Records = new List<string>();
-        public static void Start(string appSecret, params Type[] services)
-            => Records.Add("started " + string.Join(", ", services.Select(s => s.Name)));
+        public static void Start(string appSecret, params Type[] services) { }
     }
 }
 
@@ -34,7 +32,6 @@ namespace Microsoft.AppCenter.Crashes
     {
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
         {
-            AppCenter.Records.Add("error " + exception.Message);
             Console.Error.WriteLine("AppCenter error: " + exception);
         }
     }

@@ -140,10 +140,25 @@ namespace Telerik.XamarinForms.Primitives
         internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(children);
     }
 
+    // The expander's header: a tap on it opens or closes the expander that holds it.
+    public class ExpanderHeader : ContentView
+    {
+        public ExpanderHeader()
+        {
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += (s, e) => { if (Parent is RadExpander expander) expander.IsExpanded = !expander.IsExpanded; };
+            GestureRecognizers.Add(tap);
+        }
+    }
+
+    // Starts collapsed; its content shows only while it is expanded.
     public class RadExpander : View
     {
+        ExpanderHeader header;
         View content;
+        public ExpanderHeader Header { get => header; set => Replace(ref header, value); }
         public View Content { get => content; set => Replace(ref content, value); }
-        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(content);
+        internal bool IsExpanded { get; set; }
+        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(header).Append(content);
     }
 }

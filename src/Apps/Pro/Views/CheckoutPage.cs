@@ -327,7 +327,7 @@ namespace Procure.Views
             MainListView.BindingContext = ViewData;
             MainListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, "List");
             MainListView.SetBinding(ListView.RefreshCommandProperty, "LoadCommand");
-            MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.TwoWay);  
+            MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.OneWay);  
 
             // Remove place holder if present
             if (MainStack.Children.Contains(PlaceHolder))

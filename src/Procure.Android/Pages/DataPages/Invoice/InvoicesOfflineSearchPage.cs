@@ -98,7 +98,7 @@ namespace Procure
 
                     MainListView.SetBinding(ListView.ItemsSourceProperty, "List");
                     MainListView.SetBinding(ListView.RefreshCommandProperty, "LoadCommand");
-                    MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.TwoWay);
+                    MainListView.SetBinding(ListView.IsRefreshingProperty, "IsBusy", BindingMode.OneWay);
 
                     MainListView.ItemTapped += (sender, e) =>
                     {
