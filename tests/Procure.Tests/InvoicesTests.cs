@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
@@ -117,7 +118,7 @@ namespace Procure.Tests
 
             Assert.Contains("On Hold  ", device.Do("tap \"INV-7702/View\""));
             Assert.Contains("Waiting for credit memo on two gowns.", device.Do("tap Notes"));
-            Assert.Contains("=== Status history ===\ntabs: [Status history]  Notes\nPrice check  11/25/2026  Bob Martinez",
+            Assert.Contains("=== Status history ===\ntabs: [Status history]  Notes\nPrice check  " + DateTime.Today.AddDays(-15).ToString("M/d/yyyy") + "  Bob Martinez",
                 device.Do("back", "tap INV-88101", "tap \"Canola Oil/View\""));
         }
     }
