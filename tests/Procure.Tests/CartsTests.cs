@@ -115,10 +115,14 @@ namespace Procure.Tests
         {
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Recurring Orders");
+            device.Do("network off", "tap Ok");
+            var screen = device.Do("tap \"Monday produce\"");
+            Assert.Contains("Hang tight, Procure is trying to connect.", screen);
+            Assert.DoesNotContain("Loading recurring orders...", screen);
 
-            device.Do("tap \"Monday produce\"", "refresh");
+            device.Do("tap Ok", "network on", "back", "tap \"Monday produce\"", "refresh");
             Assert.Equal(2, backend.Log.Count(l => l == "RecurringCarts alice detail 5001"));
-            var screen = device.Do("step \"Romaine/Qty\" up", "tap Save");
+            screen = device.Do("step \"Romaine/Qty\" up", "tap Save");
             Assert.Contains("Romaine Hearts 24 ct | Item :  SYS-22018 | Price/Unit :  31.25/CS | Total :  $156.25 | Qty :  5", screen);
             Assert.Contains("RecurringCartsAction alice save 5001", backend.Log);
 

@@ -85,6 +85,28 @@ namespace Procure.Tests
         }
 
         [Fact]
+        public void FailedRequestsShowTheirMessageAndLeaveTheDetailsUsable()
+        {
+            using var backend = new Backend();
+            using var device = Device.OnPage(backend, "Order Approvals");
+
+            device.Do("network off", "tap Ok");
+            Assert.Contains("Hang tight, Procure is trying to connect.", device.Do("tap PO-1001"));
+            Assert.Contains("=== Details ===", device.Do("tap Ok", "network on", "tap \"PO-1001 Requires Approval\""));
+
+            device.Do("back", "back", "tap PO-1001");
+            backend.Post("Orders", ("AccessToken", backend.TokenOf("alice")), ("OrderId", "1001"), ("IsApproval", "True"));
+            var screen = device.Do("tap Approve");
+            Assert.Contains("Order PO-1001 is not awaiting your approval.", screen);
+            Assert.DoesNotContain("Order Approved!", screen);
+
+            backend.Post("Logout", ("AccessToken", backend.TokenOf("alice")));
+            screen = device.Do("tap Ok", "refresh");
+            Assert.Contains("Your session has expired. Please log in again.", screen);
+            Assert.DoesNotContain("the app failed", screen);
+        }
+
+        [Fact]
         public void SavingSendsOnlyChangedLinesWithNewQuantityAndGl()
         {
             using var backend = new Backend();

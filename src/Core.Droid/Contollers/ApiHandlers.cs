@@ -134,6 +134,15 @@ namespace Procure.Controllers
                         App.CurrentPage.HideLoading();
 
                         OnError?.Invoke(result?.ErrorMessage, eventArgs);
+
+                        if (result == null)
+                        {
+                            App.CurrentPage.ShowDialogAsync();
+                        }
+                        else if (OnError == null && result.Status < 0)
+                        {
+                            App.CurrentPage.ShowDialogAsync(result.ErrorMessage, "Error");
+                        }
                     }
                     else if (result.AccessToken != null)
                     {
@@ -165,13 +174,13 @@ namespace Procure.Controllers
             PostAsync(request,
                           response =>
                           {
-                              if (response.NamedStatus == Statuses.InvoiceListResult)
+                              if (response?.NamedStatus == Statuses.InvoiceListResult)
                               {
                                   var result = JsonConvert.DeserializeObject<ResultList<Invoice>>(response.Result.ToString());
 
                                   onComplete(result);
                               }
-                              else if (response.NamedStatus == Statuses.Ok)
+                              else if (response?.NamedStatus == Statuses.Ok)
                               {
                                   onComplete(true);
                               }
@@ -182,7 +191,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<ResultList<Invoice>>(response.Result.ToString());
+            return response == null ? new ResultList<Invoice>() : JsonConvert.DeserializeObject<ResultList<Invoice>>(response.Result.ToString());
         }
     }
 }

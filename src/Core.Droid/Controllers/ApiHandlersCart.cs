@@ -19,19 +19,19 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                if (response.NamedStatus == Statuses.CartsList)
+                if (response?.NamedStatus == Statuses.CartsList)
                 {
                     var result = JsonConvert.DeserializeObject<ResultList<CartsLiteViewModel>>(response.Result.ToString());
 
                     onComplete(result);
                 }
-                else if (response.NamedStatus == Statuses.CartDetailsList)
+                else if (response?.NamedStatus == Statuses.CartDetailsList)
                 {
                     var result = JsonConvert.DeserializeObject<CartsLiteViewModel>(response.Result.ToString());
 
                     onComplete(result);
                 }
-                else if (response.NamedStatus == Statuses.Ok)
+                else if (response?.NamedStatus == Statuses.Ok)
                 {
                     onComplete(true);
                 }
@@ -42,13 +42,13 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                if (response.NamedStatus == Statuses.CartDetailsList)
+                if (response?.NamedStatus == Statuses.CartDetailsList)
                 {
                     var result = JsonConvert.DeserializeObject<CartsLiteViewModel>(response.Result.ToString());
 
                     onComplete(result);
                 }
-                else if (response.NamedStatus == Statuses.Ok)
+                else if (response?.NamedStatus == Statuses.Ok)
                 {
                     onComplete(null);
                 }
@@ -59,14 +59,14 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<CartsLiteViewModel>(response.Result.ToString());
+            return response == null ? new CartsLiteViewModel { Details = new CartDetailsLiteViewModel[0] } : JsonConvert.DeserializeObject<CartsLiteViewModel>(response.Result.ToString());
         }
 
         public ResultList<CartsLiteViewModel> GetResult(CartRequest request)
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<ResultList<CartsLiteViewModel>>(response.Result.ToString());
+            return response == null ? new ResultList<CartsLiteViewModel>() : JsonConvert.DeserializeObject<ResultList<CartsLiteViewModel>>(response.Result.ToString());
         }
     }
 
@@ -85,7 +85,7 @@ namespace Procure.Controllers
                 {
                     ResultList<RecurringCartsLiteViewModel> result;
 
-                    if(response.Result == null)
+                    if(response?.Result == null)
                     {
                         result =  new ResultList<RecurringCartsLiteViewModel>();
 
@@ -107,7 +107,7 @@ namespace Procure.Controllers
             PostAsync(request,
                response =>
                {
-                   RecurringCartDetailsResult result = JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
+                   RecurringCartDetailsResult result = response?.Result == null ? new RecurringCartDetailsResult { Items = new ResultList<RecurringCartDetailsLiteViewModel>() } : JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
 
                    onComplete(result);
                });
@@ -117,14 +117,14 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<ResultList<RecurringCartsLiteViewModel>>(response.Result.ToString());
+            return response == null ? new ResultList<RecurringCartsLiteViewModel>() : JsonConvert.DeserializeObject<ResultList<RecurringCartsLiteViewModel>>(response.Result.ToString());
         }
 
         public RecurringCartDetailsResult GetDetailResult(RecurringCartRequest request)
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
+            return response == null ? new RecurringCartDetailsResult { Items = new ResultList<RecurringCartDetailsLiteViewModel>() } : JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
         }
     }
 }

@@ -21,13 +21,13 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                if (response.NamedStatus == Statuses.InvoiceOfflineListResult)
+                if (response?.NamedStatus == Statuses.InvoiceOfflineListResult)
                 {
                     var result = JsonConvert.DeserializeObject<ResultList<InvoiceOfflineSearchResult>>(response.Result.ToString());
 
                     onComplete(result);
                 }
-                else if (response.NamedStatus == Statuses.Ok)
+                else if (response?.NamedStatus == Statuses.Ok)
                 {
                     onComplete(true);
                 }
@@ -39,7 +39,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<ResultList<InvoiceOfflineSearchResult>>(response.Result.ToString());
+            return response == null ? new ResultList<InvoiceOfflineSearchResult>() : JsonConvert.DeserializeObject<ResultList<InvoiceOfflineSearchResult>>(response.Result.ToString());
         }
     }
 
@@ -56,13 +56,13 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                if (response.NamedStatus == Statuses.InvoiceOfflineListResult)
+                if (response?.NamedStatus == Statuses.InvoiceOfflineListResult)
                 {
                     var result = JsonConvert.DeserializeObject<ResultList<InvoiceDetailOfflineResult>>(response.Result.ToString());
 
                     onComplete(result);
                 }
-                else if (response.NamedStatus == Statuses.Ok)
+                else if (response?.NamedStatus == Statuses.Ok)
                 {
                     onComplete(true);
                 }
@@ -74,7 +74,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<InvoiceDetailOfflineResult>(response.Result.ToString());
+            return response == null ? null : JsonConvert.DeserializeObject<InvoiceDetailOfflineResult>(response.Result.ToString());
         }
     }
 
@@ -90,7 +90,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<System.Collections.Generic.List<FacilityResult>>(response.Result.ToString());
+            return response == null ? new System.Collections.Generic.List<FacilityResult>() : JsonConvert.DeserializeObject<System.Collections.Generic.List<FacilityResult>>(response.Result.ToString());
         }
     }
 
@@ -106,7 +106,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<System.Collections.Generic.List<UnitMeasureResult>>(response.Result.ToString());
+            return response == null ? new System.Collections.Generic.List<UnitMeasureResult>() : JsonConvert.DeserializeObject<System.Collections.Generic.List<UnitMeasureResult>>(response.Result.ToString());
         }
     }
 
@@ -127,14 +127,14 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<System.Collections.Generic.List<AttachmentResult>>(response.Result.ToString());
+            return response == null ? new System.Collections.Generic.List<AttachmentResult>() : JsonConvert.DeserializeObject<System.Collections.Generic.List<AttachmentResult>>(response.Result.ToString());
         }
 
         public AttachmentResult GetAttachment(AttachmentRequest request)
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<AttachmentResult>(response.Result.ToString());
+            return response == null ? null : JsonConvert.DeserializeObject<AttachmentResult>(response.Result.ToString());
         }
     }
 
@@ -150,13 +150,13 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                if (response.NamedStatus == Statuses.InvoiceDetailOfflineListResult)
+                if (response?.NamedStatus == Statuses.InvoiceDetailOfflineListResult)
                 {
                     var result = JsonConvert.DeserializeObject<ResultList<InvoiceDetailOfflineResult>>(response.Result.ToString());
 
                     onComplete(result);
                 }
-                else
+                else if (response?.NamedStatus == Statuses.Ok)
                 {
                     onComplete(true);
                 }
@@ -167,7 +167,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<InvoiceDetailOfflineResult>(response.Result.ToString());
+            return response == null ? null : JsonConvert.DeserializeObject<InvoiceDetailOfflineResult>(response.Result.ToString());
         }
     }
 }

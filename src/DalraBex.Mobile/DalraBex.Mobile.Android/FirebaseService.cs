@@ -88,7 +88,7 @@ namespace Procure.Droid
             intent.AddFlags(ActivityFlags.ClearTop);
             intent.PutExtra("message", recievedNotification.body);
 
-            const int pendingIntentId = 0;
+            int pendingIntentId = notificationId;
             PendingIntent pendingIntent = PendingIntent.GetActivity(this, pendingIntentId, intent, PendingIntentFlags.OneShot);
 
             var builder = new NotificationCompat.Builder(this, Constants.NotificationChannelName)
@@ -100,7 +100,7 @@ namespace Procure.Droid
                                   .SetSmallIcon(Resource.Drawable.icon)
                                   .SetLargeIcon(BitmapFactory.DecodeResource(Resources, Resource.Drawable.icon))
                                   .SetAutoCancel(true)
-                                  .SetBadgeIconType(2131165380)
+                                  .SetBadgeIconType(NotificationCompat.BadgeIconSmall)
                                   .SetContentIntent(pendingIntent);
 
             if ((int)Build.VERSION.SdkInt >= 26)

@@ -76,16 +76,16 @@ namespace Procure.Controllers
                           {
                               if (response != null)
                               {
-                                  var result = JsonConvert.DeserializeObject<LoginResult>(response.Result.ToString());
+                                  var result = response.Status > -1 ? JsonConvert.DeserializeObject<LoginResult>(response.Result.ToString()) : null;
                               
                               
-                                  if(response.Status > -1 && result.MenuItems != null && result.MenuItems.Count > 0)
+                                  if(response.Status > -1)
                                   {
                                       Cache.Instance.MenuItems.Clear();
 
                                       Cache.Instance.Menus = new System.Collections.Generic.List<ProcureMenuNode>();
 
-                                      result.MenuItems.ForEach((menuItem) =>
+                                      result.MenuItems?.ForEach((menuItem) =>
                                       {
                                           if (menuItem.Name == "Transactions" || menuItem.Name == "Home" || menuItem.Name == "Order")
                                           {
@@ -162,14 +162,14 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<OrderDetailResult>(response.Result.ToString());
+            return response == null ? new OrderDetailResult { OrderDetails = new System.Collections.Generic.List<OrderDetail>() } : JsonConvert.DeserializeObject<OrderDetailResult>(response.Result.ToString());
         }
 
         public void GetResultAsync(OrderRequest request, Action<OrderDetailResult> onComplete)
         {
             PostAsync(request, response =>
             {
-                var result = JsonConvert.DeserializeObject<OrderDetailResult>(response.Result.ToString());
+                var result = response?.Result == null ? new OrderDetailResult() : JsonConvert.DeserializeObject<OrderDetailResult>(response.Result.ToString());
 
                 onComplete(result);
             });
@@ -189,7 +189,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            if (response != null)
+            if (response?.Result != null)
             {
                 return JsonConvert.DeserializeObject<InvoiceDetailResult>(response.Result.ToString());
             }
@@ -203,7 +203,7 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                var result = JsonConvert.DeserializeObject<InvoiceDetailResult>(response.Result.ToString());
+                var result = response?.Result == null ? new InvoiceDetailResult() : JsonConvert.DeserializeObject<InvoiceDetailResult>(response.Result.ToString());
 
                 onComplete(result);
             });
@@ -223,13 +223,18 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<ResultList<Order>>(response.Result.ToString());
+            return response == null ? new ResultList<Order>() : JsonConvert.DeserializeObject<ResultList<Order>>(response.Result.ToString());
         }
 
         public void GetResultAsync(OrderRequest request, Action<ResultList<Order>> onComplete)
         {
             PostAsync(request, response =>
             {
+                if (response?.Result == null || response.Status < 0)
+                {
+                    return;
+                }
+
                 var result = JsonConvert.DeserializeObject<ResultList<Order>>(response.Result.ToString());
 
                 onComplete(result);
@@ -250,12 +255,9 @@ namespace Procure.Controllers
         {
             PostAsync(request, response =>
             {
-                if(response != null)
-                {
-                    var result = JsonConvert.DeserializeObject<System.Collections.Generic.List<Status>>(response.Result.ToString());
+                var result = response?.Result == null ? new System.Collections.Generic.List<Status>() : JsonConvert.DeserializeObject<System.Collections.Generic.List<Status>>(response.Result.ToString());
 
-                    onComplete(result);
-                }
+                onComplete(result);
             });
         }
     }
@@ -283,7 +285,7 @@ namespace Procure.Controllers
         {
             var response = Post(request);
 
-            return JsonConvert.DeserializeObject<System.Collections.Generic.List<VendorResult>>(response.Result.ToString());
+            return response == null ? new System.Collections.Generic.List<VendorResult>() : JsonConvert.DeserializeObject<System.Collections.Generic.List<VendorResult>>(response.Result.ToString());
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Procure
         {
             PostAsync(request, (response) =>
             {
-                var result = Convert.ToBoolean(response.Result);
+                var result = Convert.ToBoolean(response?.Result);
                 onComplete.Invoke(result);
 
 
@@ -42,7 +42,7 @@ namespace Procure
         {
             PostAsync(request, (response) =>
             {
-                var result = Convert.ToBoolean(response.Result);
+                var result = Convert.ToBoolean(response?.Result);
                 onComplete.Invoke(result);
 
 

@@ -60,6 +60,12 @@ namespace Procure
         {
             var result = getFromserver ? GetDataFromServer() : Result;
 
+            if (result == null)
+            {
+                GoBack();
+                return;
+            }
+
             if (result.Items == null)
                 result.Items = new List<InvoiceDetailOfflineItem>();
 
@@ -664,6 +670,9 @@ namespace Procure
 
                 HideLoading();
 
+                if (data == null)
+                    return;
+
                 if (isSubmit)
                 {
                     GoBack();
@@ -806,6 +815,9 @@ namespace Procure
 
                 LoadData();
             }
+
+            if (Result == null)
+                return;
 
             if (MainStack.Children.Count > 1)
                 MainStack.Children.RemoveAt(1);

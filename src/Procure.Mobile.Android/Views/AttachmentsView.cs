@@ -166,6 +166,12 @@ namespace Procure
                             AccessToken = Cache.Instance.AccessToken
                         });
 
+                        if (result == null)
+                        {
+                            _dialogService.HideActivity();
+                            return;
+                        }
+
                         var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
                         var filePath = System.IO.Path.Combine(documentsPath, System.IO.Path.GetFileName(result.Name));
 

@@ -16,27 +16,27 @@ namespace Procure.Controllers
         public void GetResultAsync<T>(CartUpdateRequest request, Action<T> onComplete)
         {
             PostAsync(request, response => {
-                if (response.NamedStatus == Reponses.Statuses.CartSave)
+                if (response?.NamedStatus == Reponses.Statuses.CartSave)
                 {
                     var ret = JsonConvert.DeserializeObject<CartsLiteViewModel>(response.Result.ToString());
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Reponses.Statuses.CartDelete)
+                else if (response?.NamedStatus == Reponses.Statuses.CartDelete)
                 {
                     var ret = response.Result.ToString();
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Reponses.Statuses.CartOrder)
+                else if (response?.NamedStatus == Reponses.Statuses.CartOrder)
                 {
                     var ret = JsonConvert.DeserializeObject<Order>(response.Result.ToString());
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Reponses.Statuses.CartCheckout)
+                else if (response?.NamedStatus == Reponses.Statuses.CartCheckout)
                 {
                     var ret = JsonConvert.DeserializeObject<CheckoutViewModel>(response.Result.ToString());
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Procure.Reponses.Statuses.Ok)
+                else if (response?.NamedStatus == Procure.Reponses.Statuses.Ok)
                 {
                     onComplete((T)(object)true);
                 }
@@ -46,7 +46,7 @@ namespace Procure.Controllers
         public ResultList<CartsLiteViewModel> GetResult(CartUpdateRequest request)
         {
             var response = Post(request);
-            return JsonConvert.DeserializeObject<ResultList<CartsLiteViewModel>>(response.Result.ToString());
+            return response == null ? new ResultList<CartsLiteViewModel>() : JsonConvert.DeserializeObject<ResultList<CartsLiteViewModel>>(response.Result.ToString());
         }
     }
 }

@@ -16,22 +16,22 @@ namespace Procure.Controllers
         public void GetResultAsync<T>(RecurringCartUpdateRequest request, Action<T> onComplete)
         {
             PostAsync(request, response => {
-                if (response.NamedStatus == Reponses.Statuses.RecurringCartSave)
+                if (response?.NamedStatus == Reponses.Statuses.RecurringCartSave)
                 {
                     var ret = JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Reponses.Statuses.RecurringCartDelete)
+                else if (response?.NamedStatus == Reponses.Statuses.RecurringCartDelete)
                 {
                     var ret = response.Result.ToString();
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Reponses.Statuses.RecurringCartOrder)
+                else if (response?.NamedStatus == Reponses.Statuses.RecurringCartOrder)
                 {
                     var ret = response.Result.ToString();
                     onComplete((T)(object)ret);
                 }
-                else if (response.NamedStatus == Procure.Reponses.Statuses.Ok)
+                else if (response?.NamedStatus == Procure.Reponses.Statuses.Ok)
                 {
                     onComplete((T)(object)true);
                 }
@@ -41,7 +41,7 @@ namespace Procure.Controllers
         public RecurringCartDetailsResult GetResult(RecurringCartUpdateRequest request)
         {
             var response = Post(request);
-            return JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
+            return response == null ? null : JsonConvert.DeserializeObject<RecurringCartDetailsResult>(response.Result.ToString());
         }
     }
 }

@@ -308,6 +308,8 @@ namespace Android.Support.V4.App
 
     public class NotificationCompat : Java.Lang.Object
     {
+        public const int BadgeIconSmall = 1;
+
         public class Builder : Java.Lang.Object
         {
             readonly Notification notification = new Notification();

@@ -26,7 +26,7 @@ namespace Procure
 		{
 			this.PostAsync(request, response =>
 			{
-				if (response != null)
+				if (response?.Result != null)
 				{
 					var obj = JsonConvert.DeserializeObject<OrderDetailResult>(response.Result.ToString());
 					onComplete.Invoke(obj);

@@ -17,7 +17,7 @@ namespace Procure
 
 		 public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return ID.GetHashCode();
 		}
 		public override bool Equals(object obj)
         {

@@ -55,7 +55,8 @@ namespace Procure.Droid
 
             if (!IsPlayServiceAvailable())
             {
-                throw new Exception("This device does not have Google Play Services and cannot receive push notifications.");
+                Android.Util.Log.Debug(Constants.DebugTag, "This device does not have Google Play Services and cannot receive push notifications.");
+                return;
             }
 
             CreateNotificationChannel();

@@ -14,8 +14,8 @@ namespace Procure
 
         public bool GetResult(UserProfileRequest request)
         {
-            var ApiResult = Post(request).Result.ToString();
-            var obj = JsonConvert.DeserializeObject<UserProfileResult>(ApiResult);
+            var ApiResult = Post(request)?.Result?.ToString();
+            var obj = ApiResult == null ? new UserProfileResult() : JsonConvert.DeserializeObject<UserProfileResult>(ApiResult);
             return obj.Success;
         }
     }

@@ -15,7 +15,7 @@ namespace Procure
         public const string DevServerURL = "http://10.161.1.170:88/api/";
         public const string QAServerURL = "http://10.151.11.77:88/api/";
         public const string StageServerURL = "http://203.0.113.72:88/api/"; // Stage
-        public const string ProdServerURL = "http://203.0.113.114:88/api/"; //Production
+        public const string ProdServerURL = "https://203.0.113.114:88/api/"; //Production
 
         public const string CurrentServerURL = ProdServerURL;
         public const string CurrentVersion = "5.0";

@@ -15,7 +15,11 @@ namespace Procure
 
 		public GLSumViewModel GetResult(GLSumRequest request)
 		{
-			var response = Post(request).Result;
+			var response = Post(request)?.Result;
+			if (response == null)
+			{
+				return null;
+			}
 			var jsonResult = response.ToString();
 			var result = JsonConvert.DeserializeObject<GLSumViewModel>(jsonResult);
 			return result;
