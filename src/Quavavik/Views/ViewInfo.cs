@@ -29,7 +29,7 @@ namespace Procure
                 VerticalOptions = LayoutOptions.EndAndExpand,
             };
             closeButton.Clicked += (sender, e) => onTap();
-            Padding = new Thickness(5, 10, 5, StaticInfo.ScreenHeight);
+            Padding = new Thickness(5, 10, 5, 5);
             Orientation = StackOrientation.Vertical;
             Children.Add(GetLabels());
             Children.Add(closeButton);
