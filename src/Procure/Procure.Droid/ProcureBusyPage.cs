@@ -36,7 +36,8 @@ namespace Procure
                 Margin = 0,
                 Children =
                 {
-                     styledActivityIndicator
+                     styledActivityIndicator,
+                     runningStatusLabel
                 }
             };
 
@@ -50,7 +51,7 @@ namespace Procure
 
             if (!running)
             {
-                await PopupNavigation.PopAllAsync(true);
+                await PopupNavigation.RemovePageAsync(this, true);
             }
         }
 
@@ -62,9 +63,11 @@ namespace Procure
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            isTaskRunning = true;
 
             Device.StartTimer(TimeSpan.FromSeconds(60), () =>
             {
+                if (!isTaskRunning) return false;
                 Task.Run(async () =>
                 {
                     await ChangeStatusAsync(false);
@@ -72,6 +75,12 @@ namespace Procure
 
                 return false;
             });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            isTaskRunning = false;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Procure.Controls.CustomDialogs.Services.Imp
 
         public Task ShowDialogAsync(string title, string message, string buttonText)
         {
-            return ShowOkDialogAsync(message, null);
+            return Application.Current.MainPage.DisplayAlert(title, message, null, buttonText);
         }
 
         public Task ShowInformationDialogAsync(string message)
@@ -33,6 +33,7 @@ namespace Procure.Controls.CustomDialogs.Services.Imp
 
         public Task CloseOpendDialogsAsync()
         {
+            busyPages.Clear();
             return PopupNavigation.Instance.PopAllAsync();
         }
 
