@@ -60,7 +60,7 @@ namespace Procure
 				BackgroundColor = Color.Red,
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
-				HeightRequest = HeightRequest = StaticInfo.ScreenHeight - 100,
+				HeightRequest = StaticInfo.ScreenHeight - 100,
 			};
 			newsMessageLayoutTitle.Source = new HtmlWebViewSource { Html = news.Message };
 

@@ -25,7 +25,7 @@ namespace Procure
         );
         public static Color Background => Color.FromRgba(0.969f, 0.961f, 0.953f, 1);
         public static Color Red => Color.FromRgba(0.886f, 0.341f, 0.267f, 1);
-        public static Color Orange => Color.FromRgba(0.1f, 0.655f, 0.2f, 1);
+        public static Color Orange => Color.FromRgba(1f, 0.655f, 0.2f, 1);
         public static Color Green => Color.FromRgba(0, 0.737f, 0.737f, 1);
         public static Color Grey => Color.FromHex("#f2f1f1");
         public static Color Blue => Color.FromHex("#2372b9");

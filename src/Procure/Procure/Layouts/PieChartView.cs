@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Web;
 using Procure.Views;
 using Xamarin.Forms;
 
@@ -92,14 +93,14 @@ namespace Procure
 			graphResult.ForEach(item => {
 				if (byNumber)
 				{
-					charthtml += string.Format(CultureInfo.InvariantCulture, "['{0}', {1}],", item.S, Convert.ToInt64(item.N));
+					charthtml += string.Format(CultureInfo.InvariantCulture, "['{0}', {1}],", HttpUtility.JavaScriptStringEncode(item.S), Convert.ToInt64(item.N));
 				}
 				else
 				{
-					charthtml += string.Format(CultureInfo.InvariantCulture, "['{0}', {1}],", item.S, Convert.ToDouble(item.T));
+					charthtml += string.Format(CultureInfo.InvariantCulture, "['{0}', {1}],", HttpUtility.JavaScriptStringEncode(item.S), Convert.ToDouble(item.T));
 				}
 			});
-			charthtml.TrimEnd(',');
+			charthtml = charthtml.TrimEnd(',');
 
 			charthtml += @"		]);
 
