@@ -80,6 +80,7 @@ namespace Procure
                     By = Convert.ToInt32(byPicker.Items[byPicker.SelectedIndex]);
                 }
                 Cache.Instance.IncreaseBy = By;
+                onIncreamentorChange?.Invoke();
             };
             decimalPicker.SelectedIndexChanged += (sender, args) =>
             {
@@ -92,6 +93,7 @@ namespace Procure
                     DecimalBy = Convert.ToInt32(decimalPicker.Items[decimalPicker.SelectedIndex]);
                 }
                 Cache.Instance.DecimalIncreaseBy = DecimalBy;
+                onIncreamentorChange?.Invoke();
             };
 
             Orientation = StackOrientation.Vertical;

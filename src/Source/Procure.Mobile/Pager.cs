@@ -103,7 +103,7 @@ namespace Procure
             
             pageSizePicker.SelectedIndex = pageSizePicker.Items.IndexOf(PageSize.ToString());
             TotalItems = total;
-            PageNumber = Cache.Instance.GetOrSetPaging(title).Page;
+            PageNumber = Math.Min(Cache.Instance.GetOrSetPaging(title).Page, MaxPages);
             if (MaxPages > 0)
             {
                 //Page stepper (position indicator)
