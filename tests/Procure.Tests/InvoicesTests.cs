@@ -63,6 +63,25 @@ namespace Procure.Tests
         }
 
         [Fact]
+        public void FailedRequestsShowTheirMessageAndLeaveThePagesUsable()
+        {
+            using var backend = new Backend();
+            using var device = Device.OnPage(backend, "Invoice Approvals");
+
+            device.Do("tap INV-88101", "network off", "tap Ok");
+            var screen = device.Do("tap Setting", "tap ok");
+            Assert.Contains("Hang tight, Procure is trying to connect.", screen);
+            Assert.DoesNotContain("(busy)", screen);
+            Assert.DoesNotContain("the app failed", device.Do("tap Ok", "refresh"));
+
+            device.Do("tap Ok", "menu", "tap Invoices", "tap Ok", "network on");
+            Assert.DoesNotContain("(busy)", device.Do("tap Save"));
+
+            backend.Post("Logout", ("AccessToken", backend.TokenOf("alice")));
+            Assert.Contains("Your session has expired. Please log in again.", device.Do("tap Setting", "type \"Invoice No\" 4471"));
+        }
+
+        [Fact]
         public void ApproveHoldAndReleaseLeaveThePageWithTheNewState()
         {
             using var backend = new Backend();

@@ -88,9 +88,12 @@ namespace Procure.Tests
         public void FailedRequestsShowTheirMessageAndLeaveTheDetailsUsable()
         {
             using var backend = new Backend();
-            using var device = Device.OnPage(backend, "Order Approvals");
+            using var device = new Device(backend);
+            device.Login();
+            device.Do("network off", "tap Ok", "menu", "tap Orders", "tap Ok", "network on");
+            Assert.DoesNotContain("(busy)", device.Do("tap Setting", "type \"Order No\" 1002"));
 
-            device.Do("network off", "tap Ok");
+            device.Do("menu", "tap \"Order Approvals\"", "network off", "tap Ok");
             Assert.Contains("Hang tight, Procure is trying to connect.", device.Do("tap PO-1001"));
             Assert.Contains("=== Details ===", device.Do("tap Ok", "network on", "tap \"PO-1001 Requires Approval\""));
 

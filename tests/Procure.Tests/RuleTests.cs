@@ -47,6 +47,25 @@ namespace Procure.Tests
             Assert.Contains("Please add atleast one line item", message);
         }
 
+        [Fact]
+        public void OrderLineDecimalPartReadsAndWritesHundredthsInACommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var line = new Procure.Models.OrderDetail { Quantity = 12.5M };
+                Assert.Equal(50, line.DecimalPart);
+
+                line.DecimalPart = 75;
+                Assert.Equal(12.75M, line.Quantity);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Theory]
         [InlineData(0, "No Attachments")]
         [InlineData(1, "1 Attachment")]

@@ -195,7 +195,7 @@ namespace Procure.Controllers
             }
             else
             {
-                return new InvoiceDetailResult();
+                return new InvoiceDetailResult { Attachments = new System.Collections.Generic.List<AttachmentResult>() };
             }
         }
 

@@ -77,6 +77,11 @@ namespace Procure
                 InvoiceId = SelectedInvoice.Id
             });
 
+            if (Result.InvoiceDetails == null)
+            {
+                Result.InvoiceDetails = new ResultList<InvoiceDetail>();
+            }
+
             return Result;
         }
 

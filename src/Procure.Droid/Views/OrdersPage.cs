@@ -135,7 +135,7 @@ namespace Procure.Views
                  ShowLoading("Loading orders..", () =>
                  {
                      GetDataFromServer();
-                     ViewData.UpdateItems(Orders.Items);
+                     ViewData?.UpdateItems(Orders.Items);
                      HideLoading();
                  });
              });
@@ -153,9 +153,17 @@ namespace Procure.Views
                     ShowLoading("Loading orders..", () =>
                     {
                         GetDataFromServer();
-                        ViewData.UpdateItems(Orders.Items);
+                        ViewData?.UpdateItems(Orders.Items);
                         HideLoading();
-                        Device.BeginInvokeOnMainThread(()=> MainStack.Children.RemoveAt(0));
+                        Device.BeginInvokeOnMainThread(()=>
+                        {
+                            MainStack.Children.RemoveAt(0);
+                            if (MainStack.Children.Contains(EmptyPlaceHolder) && Orders.Items.Count > 0)
+                            {
+                                MainStack.Children.Remove(EmptyPlaceHolder);
+                                MainStack.Children.Add(MainListView);
+                            }
+                        });
                     });
                 }));
             }

@@ -131,7 +131,7 @@ namespace Procure
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ViewData.UpdateItems(Invoices.Items);
+                            ViewData?.UpdateItems(Invoices.Items);
                             HideLoading();
                         });
                     });
@@ -169,9 +169,14 @@ namespace Procure
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    ViewData.UpdateItems(Invoices.Items);
+                                    ViewData?.UpdateItems(Invoices.Items);
                                     HideLoading();
                                     MainStack.Children.RemoveAt(0);
+                                    if (MainStack.Children.Contains(EmptyPlaceHolder) && Invoices.Items.Count > 0)
+                                    {
+                                        MainStack.Children.Remove(EmptyPlaceHolder);
+                                        MainStack.Children.Add(MainListView);
+                                    }
                                 });
                             });
                         });
@@ -276,8 +281,8 @@ namespace Procure
         {
             ShowLoading("Updating invoices", () =>
             {
-                var list = ViewData.GetChangedItems();
-                if (list.Count > 0)
+                var list = ViewData?.GetChangedItems();
+                if (list?.Count > 0)
                 {
                     var invoiceUpdateController = new InvoiceUpdateController();
                     var invoiceUpdateRequest = new InvoiceUpdateRequest()

@@ -205,9 +205,9 @@ namespace Procure.Views
         private void SaveOrder()
         {
             var controller = new OrderUpdateController();
-            var changedItems = ViewData.GetChangedItems();
+            var changedItems = ViewData?.GetChangedItems();
 
-            if (changedItems.Count > 0)
+            if (changedItems?.Count > 0)
             {
                 ShowLoading("Saving Details..", () =>
                 {

@@ -28,6 +28,10 @@ namespace Procure.Models
         public override bool Equals(object obj)
         {
             var invoice = obj as Invoice;
+            if (invoice == null)
+            {
+                return false;
+            }
             return invoice.Id == Id 
                    && invoice.Code == Code 
                    && invoice.Status == Status 

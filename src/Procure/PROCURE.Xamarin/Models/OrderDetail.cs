@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 namespace Procure.Models
 {
@@ -21,7 +22,7 @@ namespace Procure.Models
         { 
             get
             {
-                var split = Quantity.ToString().Split('.');
+                var split = Quantity.ToString(CultureInfo.InvariantCulture).Split('.');
                 if (split.Count() > 1)
                 {
                     _decimalPart = Convert.ToInt32(split[1]);
@@ -38,7 +39,7 @@ namespace Procure.Models
             {
                 _decimalPart = value;
 
-                this.Quantity = Convert.ToDecimal(Quantity.ToString().Split('.')[0]) +  value/ (decimal)100;
+                this.Quantity = Convert.ToDecimal(Quantity.ToString(CultureInfo.InvariantCulture).Split('.')[0]) +  value/ (decimal)100;
             }
         }
 
@@ -54,6 +55,10 @@ namespace Procure.Models
         public override bool Equals(object obj)
         {
             var detail = obj as OrderDetail;
+            if (detail == null)
+            {
+                return false;
+            }
             return detail.Id == Id && detail.Quantity == Quantity && detail.Gl == Gl && detail.GlId == GlId;
         }
 

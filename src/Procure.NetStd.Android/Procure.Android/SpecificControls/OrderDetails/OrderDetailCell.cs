@@ -62,6 +62,7 @@ namespace Procure
 			decQty.ValueChanged += (sender, e) =>
 			{
 				var binding = (sender as Stepper)?.BindingContext as OrderDetail;
+				if (binding == null) return;
 				qtyStepper.Value = (double)binding.Quantity;
 				qtyLabel.Text = binding.Quantity.ToString();
 			};
