@@ -25,6 +25,13 @@ namespace Procure.Tests
             Assert.Equal(new[] { "ACE-20931", "GBP-1187", "ACE-20877" },
                 Codes(device.Do("tap Setting", $"date \"Date From\" {DateTime.Today.AddDays(-21):yyyy-MM-dd}", "tap ok")));
             Assert.Equal(new[] { "GBP-1187" }, Codes(device.Do("type \"Invoice No\" 1187")));
+
+            // The page opens on dates that find nothing; a search that then finds an invoice shows it.
+            device.Do("tap Setting", $"date \"Date From\" {DateTime.Today:yyyy-MM-dd}", "tap ok", "menu", "tap Announcements", "menu", "tap \"Offline Invoice Entry\"");
+            Assert.Contains("Nothing found here.", device.Screen);
+            var screen = device.Do("tap Setting", $"date \"Date From\" {DateTime.Today.AddDays(-21):yyyy-MM-dd}", "type \"Invoice No\" 1187");
+            Assert.Equal(new[] { "GBP-1187" }, Codes(screen));
+            Assert.DoesNotContain("Nothing found here.", screen);
         }
 
         [Fact]
@@ -72,8 +79,11 @@ namespace Procure.Tests
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
-            var screen = device.Do("tap GBP-1187", "tap Tomatoes", "type Quantity 50", "tap ok", "tap Save");
+            // With the (empty) settings menu open, the edited details replace the old ones.
+            var screen = device.Do("tap GBP-1187", "tap Setting", "tap Tomatoes", "type Quantity 50", "tap ok", "tap Save");
             Assert.Contains("Qty :  50", screen);
+            Assert.DoesNotContain("Qty :  40", screen);
+            Assert.Single(screen.Split('\n'), "<GL Sum>");
             Assert.Contains("InvoiceOfflineUpdate alice save 3002", backend.Log);
 
             screen = device.Do("tap \"Submit Offline Invoice\"");
@@ -95,11 +105,12 @@ namespace Procure.Tests
             using var device = Device.OnPage(backend, "Offline Invoice Entry");
 
             Assert.Contains("2 Attachments\nreceipt photo.png\nACE-20931.pdf", device.Do("tap ACE-20931", "tap \"2 Attachments\""));
-            Assert.Contains("(image: picture, ", device.Do("tap \"receipt photo.png\""));
-            Assert.Contains("(pdf, 1 page(s): Invoice INV-88101 Total: $512.40)", device.Do("back", "tap \"2 Attachments\"", "tap ACE-20931.pdf"));
+            Assert.Contains("<Close>  <More>\n(image: picture, ", device.Do("tap \"receipt photo.png\""));
+            Assert.Matches(@"open with another app \(Launch Connection\): file:///.*/Documents/receipt photo\.png type 'image/png'", device.Do("tap More"));
+            Assert.Contains("(pdf, 1 page(s): Invoice INV-88101 Total: $512.40)", device.Do("tap Close", "tap \"2 Attachments\"", "tap ACE-20931.pdf"));
 
             var screen = device.Do("back", "back", "tap GBP-1187", "tap \"1 Attachment\"", "tap \"delivery lines.csv\"");
-            Assert.Matches(@"open with another app \(Launch Connection\): file:///.*/Documents/delivery lines\.csv type ''", screen);
+            Assert.Matches(@"open with another app \(Launch Connection\): file:///.*/Documents/delivery lines\.csv type 'text/csv'", screen);
         }
 
         [Fact]
@@ -112,6 +123,13 @@ namespace Procure.Tests
             var screen = device.Do("tap \"Add Attachment\"", "tap \"Take a picture\"", "type invoice \"meter reading\"", "tap Attach");
             Assert.Contains("invoice.jpg", device.Do("tap \"3 Attachments\""));
             Assert.Contains(backend.Log, l => l.StartsWith("FileUpload alice upload type 3 3001 ") && l.Contains("meter reading.jpg"));
+
+            // Without a connection the upload fails with the message, and the busy overlay goes away.
+            screen = device.Do("tap \"Add Attachment\"", "tap \"Take a picture\"", "network off", "tap Ok", "tap Attach");
+            Assert.DoesNotContain("the app failed", screen);
+            Assert.Contains("Hang tight, Procure is trying to connect.", screen);
+            Assert.DoesNotContain("(busy)", screen);
+            device.Do("tap Ok", "network on");
 
             screen = device.Do("tap \"Add Attachment\"", "tap \"Select a picture\"", "tap Attach");
             Assert.Contains("IMG_0001.png", device.Do("tap \"4 Attachments\""));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Procure;
 using Xunit;
@@ -45,6 +46,27 @@ namespace Procure.Tests
             Assert.Contains("Please select facility", message);
             Assert.Contains("Please select vendor", message);
             Assert.Contains("Please add atleast one line item", message);
+        }
+
+        [Fact]
+        public void OfflineItemDecimalPartsAreHundredthsInAnyCulture()
+        {
+            var item = Item("A", 1.05M, 1.05M);
+            Assert.Equal(5, item.QtyDecimalPart);
+            Assert.Equal(5, item.PriceDecimalPart);
+            Assert.Equal(12, Item("A", 2.125M, 1).QtyDecimalPart);
+
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                item = Item("A", 3.25M, 7.5M);
+                Assert.Equal(25, item.QtyDecimalPart);
+                Assert.Equal(50, item.PriceDecimalPart);
+                item.PriceDecimalPart = 40;
+                Assert.Equal(7.40M, item.Price);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Theory]

@@ -39,15 +39,24 @@ namespace Procure
 
         public async Task SaveMedia(MediaFile file = null,string nameOfFile = "")
         {
-            var createFileReq = new MultipartFormDataContent();
+            using var createFileReq = new MultipartFormDataContent();
             createFileReq.Add(new StreamContent(file.GetStream()), "file", file.Path);
             createFileReq.Headers.Add("AccessToken", Cache.Instance.AccessToken);
             createFileReq.Headers.Add("SourceID", SourceID.ToString());
             createFileReq.Headers.Add("SourceType", ((int)Type).ToString());
             createFileReq.Headers.Add("FileName", nameOfFile);
 
-            HttpClient clientOfFile = new HttpClient { BaseAddress = new Uri(Cache.Instance.CurrentServerURL) };
-            var requestOfFile = await clientOfFile.PostAsync("FileUpload", createFileReq);
+            using HttpClient clientOfFile = new HttpClient { BaseAddress = new Uri(Cache.Instance.CurrentServerURL) };
+            HttpResponseMessage requestOfFile;
+            try
+            {
+                requestOfFile = await clientOfFile.PostAsync("FileUpload", createFileReq);
+            }
+            catch (HttpRequestException)
+            {
+                ShowDialogAsync();
+                return;
+            }
             var IdOfFile = await requestOfFile.Content.ReadAsStringAsync();
 
             if (!string.IsNullOrEmpty(IdOfFile))
@@ -56,7 +65,7 @@ namespace Procure
 
                 if (answersFromServer.Count > 0)
                 {
-                    var ResultOfAtachment = Convert.ToInt64(answersFromServer.FirstOrDefault());
+                    long.TryParse(answersFromServer.FirstOrDefault(), out var ResultOfAtachment);
                     var result = answersFromServer.LastOrDefault();
 
                     if (ResultOfAtachment > 0 && result.ToLower() == "success")

@@ -681,9 +681,9 @@ namespace Procure
                 Result = data;
 
                 if (MainStack.Children.Count > 1)
-                    MainStack.Children.RemoveAt(1);
+                    MainStack.Children.RemoveAt(MainStack.Children.Count - 1);
                 
-                MainStack.Children.Insert(1, GetInvoiceDetailView());
+                MainStack.Children.Add(GetInvoiceDetailView());
                 
                 InitSatelliteMenu();
             });
@@ -820,9 +820,9 @@ namespace Procure
                 return;
 
             if (MainStack.Children.Count > 1)
-                MainStack.Children.RemoveAt(1);
+                MainStack.Children.RemoveAt(MainStack.Children.Count - 1);
 
-            MainStack.Children.Insert(1, GetInvoiceDetailView());
+            MainStack.Children.Add(GetInvoiceDetailView());
             InitSatelliteMenu();
         }
 

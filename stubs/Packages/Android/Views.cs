@@ -193,4 +193,17 @@ namespace Android.Webkit
         internal string Url;
         public void LoadUrl(string url) { Url = url; }
     }
+
+    // The phone's table of file extensions (lower case, no dot) and their MIME types; null for one it doesn't know.
+    public class MimeTypeMap : Java.Lang.Object
+    {
+        static readonly Dictionary<string, string> types = new Dictionary<string, string>
+        {
+            ["pdf"] = "application/pdf", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["jpeg"] = "image/jpeg", ["gif"] = "image/gif",
+            ["bmp"] = "image/bmp", ["csv"] = "text/csv", ["txt"] = "text/plain", ["doc"] = "application/msword",
+            ["xls"] = "application/vnd.ms-excel",
+        };
+        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+        public string GetMimeTypeFromExtension(string extension) => extension != null && types.TryGetValue(extension, out var type) ? type : null;
+    }
 }

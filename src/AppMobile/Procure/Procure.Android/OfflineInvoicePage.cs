@@ -136,8 +136,11 @@ namespace Procure
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ViewData.UpdateItems(Invoices.Items);
+                            ViewData?.UpdateItems(Invoices.Items);
                             HideLoading();
+
+                            if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                                MainStack.Children.Add(MainListView);
                         });
                     });
                 });
@@ -166,9 +169,12 @@ namespace Procure
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ViewData.UpdateItems(Invoices.Items);
+                            ViewData?.UpdateItems(Invoices.Items);
                             HideLoading();
                             MainStack.Children.RemoveAt(0);
+
+                            if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                                MainStack.Children.Add(MainListView);
                         });
                     });
                 });

@@ -33,10 +33,14 @@ namespace Procure.Views
                 request.ID = 0;
                 request.All = All;
                 request.VendorID = VendorID;
-                List<FacilityResult> results = controller.GetResult(request);
-                Device.BeginInvokeOnMainThread(() =>
+                ShowLoading("", () =>
                 {
-                    Content = GetFacilities(results);
+                    List<FacilityResult> results = controller.GetResult(request);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        Content = GetFacilities(results);
+                        HideLoading();
+                    });
                 });
             }
         }
@@ -53,12 +57,12 @@ namespace Procure.Views
             var sb = new SearchBar() { Placeholder = "Search facilities" };
             sb.TextChanged += (sender, e) =>
             {
-                list.ItemsSource = facilities.Where((o) => { return o.Name.Contains(sb.Text) || string.IsNullOrEmpty(sb.Text); }).ToList();
+                list.ItemsSource = facilities.Where((o) => { return string.IsNullOrEmpty(sb.Text) || o.Name?.Contains(sb.Text) == true; }).ToList();
             };
 
             sb.SearchButtonPressed += (sender, e) =>
             {
-                list.ItemsSource = facilities.Where((o) => { return o.Name.Contains(sb.Text) || string.IsNullOrEmpty(sb.Text); }).ToList();
+                list.ItemsSource = facilities.Where((o) => { return string.IsNullOrEmpty(sb.Text) || o.Name?.Contains(sb.Text) == true; }).ToList();
             };
             DataTemplate dataTemplate = new DataTemplate(typeof(MasterDbCell));
             list.ItemTemplate = dataTemplate;

@@ -27,10 +27,14 @@ namespace Procure.Views
                 UnitMeasureRequest request = new UnitMeasureRequest();
                 request.AccessToken = Cache.Instance.AccessToken;
                 request.ID = 0;
-                List<UnitMeasureResult> results = controller.GetResult(request);
-                Device.BeginInvokeOnMainThread(() =>
+                ShowLoading("", () =>
                 {
-                    Content = GetUoms(results);
+                    List<UnitMeasureResult> results = controller.GetResult(request);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        Content = GetUoms(results);
+                        HideLoading();
+                    });
                 });
             }
         }

@@ -44,10 +44,14 @@ namespace Procure.Views
                 request.IsOffline = IsOffline;
                 request.FacilityID = FacilityID;
                 request.ID = 0;
-                List<VendorResult> results = controller.GetResult(request);
-                Device.BeginInvokeOnMainThread(() =>
+                ShowLoading("", () =>
                 {
-                    Content = GetVendors(results);
+                    List<VendorResult> results = controller.GetResult(request);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        Content = GetVendors(results);
+                        HideLoading();
+                    });
                 });
             }
         }
@@ -64,12 +68,12 @@ namespace Procure.Views
             var sb = new SearchBar() { Placeholder = "Search vendors" };
             sb.TextChanged += (sender, e) =>
             {
-                list.ItemsSource = vendors.Where((o) => { return o.Name.Contains(sb.Text) || string.IsNullOrEmpty(sb.Text); }).ToList();
+                list.ItemsSource = vendors.Where((o) => { return string.IsNullOrEmpty(sb.Text) || o.Name?.Contains(sb.Text) == true; }).ToList();
             };
 
             sb.SearchButtonPressed += (sender, e) =>
             {
-                list.ItemsSource = vendors.Where((o) => { return o.Name.Contains(sb.Text) || string.IsNullOrEmpty(sb.Text); }).ToList();
+                list.ItemsSource = vendors.Where((o) => { return string.IsNullOrEmpty(sb.Text) || o.Name?.Contains(sb.Text) == true; }).ToList();
             };
             DataTemplate dataTemplate = new DataTemplate(typeof(MasterDbCell));
             list.ItemTemplate = dataTemplate;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace Procure
@@ -23,14 +24,10 @@ namespace Procure
         {
             get
             {
-                var qtyAmount = Qty.ToString().Split('.');
+                var qtyAmount = Qty.ToString(CultureInfo.InvariantCulture).Split('.');
                 if (qtyAmount.Length > 1)
                 {
-                    _qtyDecimalPart = Convert.ToInt32(qtyAmount[1]);
-                    if (_qtyDecimalPart < 10)
-                    {
-                        _qtyDecimalPart = _qtyDecimalPart * 10;
-                    }
+                    _qtyDecimalPart = Convert.ToInt32(qtyAmount[1].PadRight(2, '0').Substring(0, 2));
                 }
                 else
                     _qtyDecimalPart = 0;
@@ -41,7 +38,7 @@ namespace Procure
             {
                 _qtyDecimalPart = value;
 
-                Qty = Convert.ToDecimal((Qty.ToString()).Split('.')[0]) + ((decimal)value / 100);
+                Qty = Convert.ToDecimal((Qty.ToString(CultureInfo.InvariantCulture)).Split('.')[0]) + ((decimal)value / 100);
             }
         }
 
@@ -56,14 +53,10 @@ namespace Procure
         {
             get
             {
-                var priceAmount = Price.ToString().Split('.');
+                var priceAmount = Price.ToString(CultureInfo.InvariantCulture).Split('.');
                 if (priceAmount.Length > 1)
                 {
-                    _priceDecimalPart = Convert.ToInt32(priceAmount[1]);
-                    if (_priceDecimalPart < 10)
-                    {
-                        _priceDecimalPart = _priceDecimalPart * 10;
-                    }
+                    _priceDecimalPart = Convert.ToInt32(priceAmount[1].PadRight(2, '0').Substring(0, 2));
                 }
                 else
                     _priceDecimalPart = 0;
@@ -74,7 +67,7 @@ namespace Procure
             {
                 _priceDecimalPart = value;
 
-                Price = Convert.ToDecimal((Price.ToString()).Split('.')[0]) + ((decimal)value / 100);
+                Price = Convert.ToDecimal((Price.ToString(CultureInfo.InvariantCulture)).Split('.')[0]) + ((decimal)value / 100);
             }
         }
 

@@ -97,7 +97,7 @@ namespace Procure
 					more
 				}
 			};
-            MainStack = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 1.2, Children = { GetSpecificView() } };
+            MainStack = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 1.2, Children = { brows, GetSpecificView() } };
             return MainStack;
 		}
 
@@ -158,6 +158,6 @@ namespace Procure
                 SetValue(UriProperty, value);
             }
         }
-        public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(CustomWebView), default(string));
+        public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(PdfWebView), default(string));
     }
 }

@@ -134,8 +134,11 @@ namespace Procure
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ViewData.UpdateItems(Invoices.Items);
+                            ViewData?.UpdateItems(Invoices.Items);
                             HideLoading();
+
+                            if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                                MainStack.Children.Add(MainListView);
                         });
                     });
                 });
@@ -171,10 +174,13 @@ namespace Procure
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    ViewData.UpdateItems(Invoices.Items);
+                                    ViewData?.UpdateItems(Invoices.Items);
                                     HideLoading();
 
                                     MainStack.Children.RemoveAt(0);
+
+                                    if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                                        MainStack.Children.Add(MainListView);
                                 });
                             });
                         });
@@ -328,6 +334,9 @@ namespace Procure
             else
             {
                 MainListView.RefreshCommand?.Execute(null);
+
+                if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                    MainStack.Children.Add(MainListView);
             }
 
             InitSatelliteMenu();

@@ -25,8 +25,9 @@ namespace Procure.Droid
                 var file = Android.Net.Uri.FromFile(new Java.IO.File(_filePath));
                 try {
                     Intent outsideIntent = new Intent(Intent.ActionView);
-                    outsideIntent.SetDataAndType(file, "");
+                    outsideIntent.SetDataAndType(file, MimeTypeMap.Singleton.GetMimeTypeFromExtension(Path.GetExtension(name).TrimStart('.').ToLowerInvariant()));
                     Intent chooser = Intent.CreateChooser(outsideIntent, "Launch Connection");
+                    chooser.AddFlags(ActivityFlags.NewTask);
                     LocalContext.StartActivity(chooser);
                 }
                 catch (Exception ex) {
