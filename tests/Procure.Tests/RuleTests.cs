@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Procure;
 using Xunit;
@@ -50,20 +51,37 @@ namespace Procure.Tests
         [Fact]
         public void OrderLineDecimalPartReadsAndWritesHundredthsInACommaCulture()
         {
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            var culture = CultureInfo.CurrentCulture;
             try
             {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 var line = new Procure.Models.OrderDetail { Quantity = 12.5M };
                 Assert.Equal(50, line.DecimalPart);
-
                 line.DecimalPart = 75;
                 Assert.Equal(12.75M, line.Quantity);
             }
-            finally
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void OfflineItemDecimalPartsAreHundredthsInAnyCulture()
+        {
+            var item = Item("A", 1.05M, 1.05M);
+            Assert.Equal(5, item.QtyDecimalPart);
+            Assert.Equal(5, item.PriceDecimalPart);
+            Assert.Equal(12, Item("A", 2.125M, 1).QtyDecimalPart);
+
+            var culture = CultureInfo.CurrentCulture;
+            try
             {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                item = Item("A", 3.25M, 7.5M);
+                Assert.Equal(25, item.QtyDecimalPart);
+                Assert.Equal(50, item.PriceDecimalPart);
+                item.PriceDecimalPart = 40;
+                Assert.Equal(7.40M, item.Price);
             }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Theory]
