@@ -228,7 +228,7 @@ namespace Procure.Views
 			var controller = new CartsActionController();
 			var detailUpdates = new List<CartDetailsUpdateRequest>();
 
-			var changedItems = ViewData.GetChangedItems();
+			var changedItems = ViewData?.GetChangedItems() ?? new List<CartDetailsLiteViewModel>();
             changedItems.ForEach(changedItem =>
 			{
 				detailUpdates.Add(new CartDetailsUpdateRequest(Title)
@@ -317,7 +317,7 @@ namespace Procure.Views
 		void Checkout()
 		{
 			var controller = new CartsActionController();
-			var changedItems = ViewData.GetChangedItems();
+			var changedItems = ViewData?.GetChangedItems() ?? new List<CartDetailsLiteViewModel>();
 			var detailUpdates = new List<CartDetailsUpdateRequest>();
 
 			changedItems.ForEach(changedItem =>
@@ -351,7 +351,7 @@ namespace Procure.Views
 					{
                         Device.BeginInvokeOnMainThread(() =>
                         {
-							ViewData.UpdateItems(Result.Details.ToList());
+							ViewData?.UpdateItems(Result.Details.ToList());
 							HideLoading();
 							Navigation.PushAsync(new CheckoutPage(checkoutViewModel, ViewData));
                         });
@@ -408,11 +408,11 @@ namespace Procure.Views
 			{
                 ToolbarItems.Add(new ToolbarItem("Setting", "icon_settings.png", () =>
 				{
-					if (MainStack.Children.Count == 1)
+					if (MainStack.Children.Count == (Cache.Instance.CurrentPageName == PageNames.Order_Approvals ? 3 : 1))
 					{
 						MainStack.Children.Insert(0, GetMenu());
 					}
-					else
+					else if (MainStack.Children[0] != PlaceHolder)
 					{
 						MainStack.Children.RemoveAt(0);
 					}

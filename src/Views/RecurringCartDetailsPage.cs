@@ -195,7 +195,7 @@ namespace Procure.Views
         {
             RecurringCartsActionController controller = new RecurringCartsActionController();
 
-            List<RecurringCartDetailsLiteViewModel> changedItems = ViewData.GetChangedItems();
+            List<RecurringCartDetailsLiteViewModel> changedItems = ViewData?.GetChangedItems() ?? new List<RecurringCartDetailsLiteViewModel>();
 
             List<RecurringCartDetailsUpdateRequest> detailUpdates = new List<RecurringCartDetailsUpdateRequest>();
 
@@ -341,11 +341,11 @@ namespace Procure.Views
             {
                 ToolbarItems.Add(new ToolbarItem("Setting", "icon_settings.png", () =>
                 {
-                    if (MainStack.Children.Count == 1)
+                    if (MainStack.Children.Count == (Cache.Instance.CurrentPageName == PageNames.Order_Approvals ? 3 : 1))
                     {
                         MainStack.Children.Insert(0, GetMenu());
                     }
-                    else
+                    else if (MainStack.Children[0] != PlaceHolder)
                     {
                         MainStack.Children.RemoveAt(0);
                     }

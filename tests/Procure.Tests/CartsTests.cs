@@ -33,9 +33,15 @@ namespace Procure.Tests
         {
             using var backend = new Backend();
             using var device = Device.OnPage(backend, "Shopping Carts");
+            device.Do("network off", "tap Ok", "tap Medline", "tap Ok", "network on");
+            Assert.Contains("Loading shopping carts...", device.Do("tap Setting"));
+            Assert.DoesNotContain("the app failed", device.Do("tap Save"));
+            Assert.Contains("=== Checkout ===", device.Do("tap Checkout"));
 
-            device.Do("tap Medline", "refresh");
+            device.Do("back", "back", "tap Medline", "refresh");
             Assert.Equal(2, backend.Log.Count(l => l == "Carts alice detail 4002"));
+            Assert.Contains("Page 1 of 1  Total :2", device.Do("tap Setting"));
+            Assert.DoesNotContain("Page 1 of 1", device.Do("tap Setting"));
             var screen = device.Do("step \"Gauze/Qty\" up", "tap \"Gauze/Change GL\"", "tap 5300-01", "tap Save");
 
             Assert.Contains("- Gauze Sponge 4x4 (200/pk) | Item :  MED-NON2573 | Price/Unit :  12.4/PK | Total :  $508.40 | Qty :  41", screen);
@@ -102,7 +108,8 @@ namespace Procure.Tests
             Assert.Equal(3, Rows(device.Screen).Length);
             Assert.Contains("- Bob Martinez  Lakeview weekly | Lakeview Care Center  $177.06", device.Screen);
 
-            Assert.Equal(2, Rows(device.Do("tap Setting", "toggle \"My Recurring Orders\"")).Length);
+            Assert.Equal(new[] { "- Bob Martinez  Lakeview weekly | Lakeview Care Center  $177.06" }, Rows(device.Do("tap Setting", "type \"All Recurring Orders\" weekly")));
+            Assert.Contains("Nothing found here.", device.Do("tap Setting", "toggle \"My Recurring Orders\""));
             Assert.Equal(new[] { "- Alice Johnson  Monday produce | Northwind Hospital  $407.30" }, Rows(device.Do("tap Setting", "type \"My Recurring Orders\" Monday")));
             Assert.Equal(2, Rows(device.Do("tap Setting", "type \"My Recurring Orders\" \"\"")).Length);
             Assert.Equal(3, Rows(device.Do("tap Setting", "toggle \"My Recurring Orders\"")).Length);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Procure;
+using Procure.Models;
 using Xunit;
 
 namespace Procure.Tests
@@ -45,6 +46,17 @@ namespace Procure.Tests
             Assert.Contains("Please select facility", message);
             Assert.Contains("Please select vendor", message);
             Assert.Contains("Please add atleast one line item", message);
+        }
+
+        [Fact]
+        public void RecurringOrderLineEqualsOnlyALineOfTheSameGlAndQuantity()
+        {
+            var line = new RecurringCartDetailsLiteViewModel { ID = 1, GlId = 7, CartQuantity = 4 };
+
+            Assert.True(line.Equals(new RecurringCartDetailsLiteViewModel { ID = 1, GlId = 7, CartQuantity = 4 }));
+            Assert.False(line.Equals(new RecurringCartDetailsLiteViewModel { ID = 1, GlId = 7, CartQuantity = 5 }));
+            Assert.False(line.Equals(null));
+            Assert.False(line.Equals("7"));
         }
 
         [Theory]

@@ -141,18 +141,8 @@ namespace Procure
         {
             return new Pager(Title, RecurringCarts.Total, () =>
             {
-                GetDataFromServer(() =>
-                {
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-
-                        ViewData.UpdateItems(RecurringCarts.Items);
-                        HideLoading();
-                        MainStack.Children.RemoveAt(0);
-
-                    });
-                });
-
+                Device.BeginInvokeOnMainThread(() => MainStack.Children.RemoveAt(0));
+                LoadData();
             });
         }
 
@@ -182,17 +172,8 @@ namespace Procure
                     GetSearchBar((searchText) =>
                     {
                         Cache.Instance.SearchText = searchText;
-                        GetDataFromServer(() =>
-                        {
-                            Device.BeginInvokeOnMainThread(() =>
-                            {
-
-                                ViewData.UpdateItems(RecurringCarts.Items);
-                                HideLoading();
-                                MainStack.Children.RemoveAt(0);
-
-                            });
-                        });
+                        Device.BeginInvokeOnMainThread(() => MainStack.Children.RemoveAt(0));
+                        LoadData();
                     }),
                 }
 
@@ -232,7 +213,7 @@ namespace Procure
             var searchBar = new SearchBar
             {
                 Text = Cache.Instance.SearchText,
-                Placeholder = "My Recurring Orders",
+                Placeholder = Cache.Instance.My ? "My Recurring Orders" : "All Recurring Orders",
                 FontSize = UIStyles.SmallText.FontSize,
                 FontFamily = UIStyles.SmallText.FontFamily,
                 FontAttributes = UIStyles.SmallText.FontAttributes,

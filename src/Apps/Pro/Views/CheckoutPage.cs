@@ -59,7 +59,7 @@ namespace Procure.Views
                 CartId=SelectedCart.ID,
                 Details=string.Empty,
                 FutureDate = DateTime.Now.Date,
-                DeliveryDate = Result.VendorDeliveryCutoffTime,
+                DeliveryDate = Result.Schedules != null && Result.Schedules.Count() > 0 ? Result.Schedules[0] : Result.VendorDeliveryCutoffTime,
                 AltShipID = Result.AllowsAlternateShipping ? Result.AltShip.Count() > 0 ? Result.AltShip[0].ID : 0 : 0,
                 VendorFacilityCode = checkoutVm.VendorFacilityCodes.Count() > 0 ? checkoutVm.VendorFacilityCodes[0].Code : string.Empty
             };
@@ -211,10 +211,10 @@ namespace Procure.Views
                     FontSize = UIStyles.SmallText.FontSize,
                     FontAttributes = UIStyles.SmallText.FontAttributes,
                     FontFamily = UIStyles.SmallText.FontFamily,
-                    BindingContext = CartUpdateRequest
+                    BindingContext = Result
                 };
 
-                selectedDate.SetBinding(Label.TextProperty, "DeliveryDate");
+                selectedDate.SetBinding(Label.TextProperty, nameof(CheckoutViewModel.VendorDeliveryCutoffTime));
                 var contactPicker = new Picker
                 {
                     Title= "Delivery Date",

@@ -2,6 +2,6 @@ namespace Procure.Models
 {
     public class GLCodeViewModel : MasterDbModel
     {
-        public string HiddenCode { get; }
+        public string HiddenCode { get; set; }
     }
 }

@@ -14,8 +14,8 @@ namespace Procure.Models
         public long CartID { get; set; }
         public decimal CartQuantity { get; set; }
         public decimal IncQuantity { get; set; }
-        public bool IsDecimalQuantity { get; }
-        public bool IsSplitGL { get; }
+        public bool IsDecimalQuantity { get; set; }
+        public bool IsSplitGL { get; set; }
         public string PricePerUnit
         {
             get
@@ -38,7 +38,7 @@ namespace Procure.Models
         public override bool Equals(object obj)
         {
             var detail = obj as RecurringCartDetailsLiteViewModel;
-            return GlId == detail.GlId && CartQuantity == detail.CartQuantity;
+            return detail != null && GlId == detail.GlId && CartQuantity == detail.CartQuantity;
         }
 
         public override int GetHashCode()
