@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Procure;
+using Procure.Models;
 using Xunit;
 
 namespace Procure.Tests
@@ -55,7 +56,7 @@ namespace Procure.Tests
             try
             {
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                var line = new Procure.Models.OrderDetail { Quantity = 12.5M };
+                var line = new OrderDetail { Quantity = 12.5M };
                 Assert.Equal(50, line.DecimalPart);
                 line.DecimalPart = 75;
                 Assert.Equal(12.75M, line.Quantity);
@@ -82,6 +83,17 @@ namespace Procure.Tests
                 Assert.Equal(7.40M, item.Price);
             }
             finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void RecurringOrderLineEqualsOnlyALineOfTheSameGlAndQuantity()
+        {
+            var line = new RecurringCartDetailsLiteViewModel { ID = 1, GlId = 7, CartQuantity = 4 };
+
+            Assert.True(line.Equals(new RecurringCartDetailsLiteViewModel { ID = 1, GlId = 7, CartQuantity = 4 }));
+            Assert.False(line.Equals(new RecurringCartDetailsLiteViewModel { ID = 1, GlId = 7, CartQuantity = 5 }));
+            Assert.False(line.Equals(null));
+            Assert.False(line.Equals("7"));
         }
 
         [Theory]

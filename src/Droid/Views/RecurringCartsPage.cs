@@ -146,10 +146,15 @@ namespace Procure
                     Device.BeginInvokeOnMainThread(() =>
                     {
 
-                        ViewData.UpdateItems(RecurringCarts.Items);
+                        ViewData?.UpdateItems(RecurringCarts.Items);
                         HideLoading();
                         MainStack.Children.RemoveAt(0);
 
+                        if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                        {
+                            MainStack.Children.Add(MainListView);
+                            MainListView.ItemTapped += MainListView_ItemTapped;
+                        }
                     });
                 });
 
@@ -187,10 +192,15 @@ namespace Procure
                             Device.BeginInvokeOnMainThread(() =>
                             {
 
-                                ViewData.UpdateItems(RecurringCarts.Items);
+                                ViewData?.UpdateItems(RecurringCarts.Items);
                                 HideLoading();
                                 MainStack.Children.RemoveAt(0);
 
+                                if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                                {
+                                    MainStack.Children.Add(MainListView);
+                                    MainListView.ItemTapped += MainListView_ItemTapped;
+                                }
                             });
                         });
                     }),
@@ -232,7 +242,7 @@ namespace Procure
             var searchBar = new SearchBar
             {
                 Text = Cache.Instance.SearchText,
-                Placeholder = "My Recurring Orders",
+                Placeholder = Cache.Instance.My ? "My Recurring Orders" : "All Recurring Orders",
                 FontSize = UIStyles.SmallText.FontSize,
                 FontFamily = UIStyles.SmallText.FontFamily,
                 FontAttributes = UIStyles.SmallText.FontAttributes,

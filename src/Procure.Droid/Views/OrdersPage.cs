@@ -158,11 +158,9 @@ namespace Procure.Views
                         Device.BeginInvokeOnMainThread(()=>
                         {
                             MainStack.Children.RemoveAt(0);
-                            if (MainStack.Children.Contains(EmptyPlaceHolder) && Orders.Items.Count > 0)
-                            {
-                                MainStack.Children.Remove(EmptyPlaceHolder);
+
+                            if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
                                 MainStack.Children.Add(MainListView);
-                            }
                         });
                     });
                 }));

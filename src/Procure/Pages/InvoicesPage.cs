@@ -172,11 +172,9 @@ namespace Procure
                                     ViewData?.UpdateItems(Invoices.Items);
                                     HideLoading();
                                     MainStack.Children.RemoveAt(0);
-                                    if (MainStack.Children.Contains(EmptyPlaceHolder) && Invoices.Items.Count > 0)
-                                    {
-                                        MainStack.Children.Remove(EmptyPlaceHolder);
+
+                                    if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
                                         MainStack.Children.Add(MainListView);
-                                    }
                                 });
                             });
                         });

@@ -143,8 +143,14 @@ namespace Procure
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            ViewData.UpdateItems(Carts.Items);
+                            ViewData?.UpdateItems(Carts.Items);
                             MainStack.Children.RemoveAt(0);
+
+                            if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                            {
+                                MainStack.Children.Add(MainListView);
+                                MainListView.ItemTapped += MainListView_ItemTapped;
+                            }
                         });
                     });
                 }
@@ -180,8 +186,14 @@ namespace Procure
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                ViewData.UpdateItems(Carts.Items);
+                                ViewData?.UpdateItems(Carts.Items);
                                 MainStack.Children.RemoveAt(0);
+
+                                if (ViewData?.List.Count > 0 && MainStack.Children.Remove(EmptyPlaceHolder))
+                                {
+                                    MainStack.Children.Add(MainListView);
+                                    MainListView.ItemTapped += MainListView_ItemTapped;
+                                }
                             });
                         });
                     })
