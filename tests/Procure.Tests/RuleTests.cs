@@ -50,22 +50,7 @@ namespace Procure.Tests
         }
 
         [Fact]
-        public void OrderLineDecimalPartReadsAndWritesHundredthsInACommaCulture()
-        {
-            var culture = CultureInfo.CurrentCulture;
-            try
-            {
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                var line = new OrderDetail { Quantity = 12.5M };
-                Assert.Equal(50, line.DecimalPart);
-                line.DecimalPart = 75;
-                Assert.Equal(12.75M, line.Quantity);
-            }
-            finally { CultureInfo.CurrentCulture = culture; }
-        }
-
-        [Fact]
-        public void OfflineItemDecimalPartsAreHundredthsInAnyCulture()
+        public void DecimalPartsOfOfflineItemsAndOrderLinesAreHundredthsInAnyCulture()
         {
             var item = Item("A", 1.05M, 1.05M);
             Assert.Equal(5, item.QtyDecimalPart);
@@ -81,6 +66,11 @@ namespace Procure.Tests
                 Assert.Equal(50, item.PriceDecimalPart);
                 item.PriceDecimalPart = 40;
                 Assert.Equal(7.40M, item.Price);
+
+                var line = new OrderDetail { Quantity = 12.5M };
+                Assert.Equal(50, line.DecimalPart);
+                line.DecimalPart = 75;
+                Assert.Equal(12.75M, line.Quantity);
             }
             finally { CultureInfo.CurrentCulture = culture; }
         }
