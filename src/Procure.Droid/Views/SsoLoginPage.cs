@@ -88,7 +88,7 @@ namespace Procure.Views
 					{
 						HideLoading();
 
-                        if (login != null && Cache.Instance.ServerVersion != "5.0")
+                        if (login != null && Cache.Instance.ServerVersion != Constants.CurrentVersion)
                         {
 							OnMenuSelect("OldVersion");
 							return;

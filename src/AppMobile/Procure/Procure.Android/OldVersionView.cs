@@ -9,7 +9,7 @@ namespace Procure
 
         public OldVersionView()
         {
-            var dashboardStack = new StackLayout
+            dashboardStack = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 WidthRequest = StaticInfo.ScreenWidth,
@@ -17,8 +17,6 @@ namespace Procure
             };
 
             dashboardStack.Children.Add(GetNewsMessage());
-
-            this.dashboardStack = dashboardStack;
 
             var scrollView = new ScrollView
             {

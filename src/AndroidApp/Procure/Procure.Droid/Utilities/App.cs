@@ -24,10 +24,7 @@ namespace Procure
             MasterLabel = null;
             Xamarin.Essentials.Connectivity.ConnectivityChanged += (sender, args) =>
             {
-                var access = args.NetworkAccess;
-                var profiles = args.ConnectionProfiles;
-
-                ConnectionError(access);
+                ConnectionError(args.NetworkAccess);
             };
         }
         void ConnectionError(Xamarin.Essentials.NetworkAccess access)

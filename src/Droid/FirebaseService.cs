@@ -47,14 +47,14 @@ namespace Procure.Droid
 
             if (recievedNotification != null)
             {
-                notif.body = recievedNotification?.Body;
+                notif.body = recievedNotification.Body;
                 notif.sound = recievedNotification.Sound ?? "default";
                 notif.category = recievedNotification.Tag;
-                notif.title = recievedNotification?.Title;
+                notif.title = recievedNotification.Title;
             }
             else
             {
-                var notifBody = message.Data.Values.ToList().ToList().First();
+                var notifBody = message.Data.Values.First();
                 try
                 {
                     notif = JsonConvert.DeserializeObject<notification>(notifBody);
@@ -103,7 +103,7 @@ namespace Procure.Droid
                                   .SetBadgeIconType(NotificationCompat.BadgeIconSmall)
                                   .SetContentIntent(pendingIntent);
 
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 builder.SetChannelId(Constants.NotificationChannelName);
             }            
