@@ -76,11 +76,9 @@ namespace Procure.Controllers
                     App.CurrentPage.ShowDialogAsync("Hang tight, Procure is trying to connect.", "Info");
                 }
 
-                var result = JsonConvert.DeserializeObject<Response>(response.Content);
+                resp = JsonConvert.DeserializeObject<Response>(response.Content);
 
-                resp = result;
-
-                if(result == null)
+                if(resp == null)
                 {
                     return null;
                 }

@@ -15,8 +15,7 @@ namespace Procure
         public List<GLResult> GetResult(GLRequest request)
         {
             var response = this.Post(request);
-            var obj = response == null ? new List<GLResult>() : JsonConvert.DeserializeObject<List<GLResult>>(response.Result.ToString());
-            return obj;
+            return response == null ? new List<GLResult>() : JsonConvert.DeserializeObject<List<GLResult>>(response.Result.ToString());
         }
 
     }
