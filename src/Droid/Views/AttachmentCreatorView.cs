@@ -47,32 +47,32 @@ namespace Procure
             createFileReq.Headers.Add("FileName", nameOfFile);
 
             using HttpClient clientOfFile = new HttpClient { BaseAddress = new Uri(Cache.Instance.CurrentServerURL) };
-            HttpResponseMessage requestOfFile;
+            HttpResponseMessage response;
             try
             {
-                requestOfFile = await clientOfFile.PostAsync("FileUpload", createFileReq);
+                response = await clientOfFile.PostAsync("FileUpload", createFileReq);
             }
             catch (HttpRequestException)
             {
                 ShowDialogAsync();
                 return;
             }
-            var IdOfFile = await requestOfFile.Content.ReadAsStringAsync();
+            var responseText = await response.Content.ReadAsStringAsync();
 
-            if (!string.IsNullOrEmpty(IdOfFile))
+            if (!string.IsNullOrEmpty(responseText))
             {
-                List<string> answersFromServer = IdOfFile.Replace("\"", "").Split('_').ToList();
+                List<string> answersFromServer = responseText.Replace("\"", "").Split('_').ToList();
 
                 if (answersFromServer.Count > 0)
                 {
-                    long.TryParse(answersFromServer.FirstOrDefault(), out var ResultOfAtachment);
+                    long.TryParse(answersFromServer.FirstOrDefault(), out var attachmentId);
                     var result = answersFromServer.LastOrDefault();
 
-                    if (ResultOfAtachment > 0 && result.ToLower() == "success")
+                    if (attachmentId > 0 && result.ToLower() == "success")
                     {
                         AttachmentResult attachmentResult = new AttachmentResult()
                         {
-                            ID = ResultOfAtachment,
+                            ID = attachmentId,
                             Name = Path.GetFileName(file.Path)
                         };
                         switch (Type){

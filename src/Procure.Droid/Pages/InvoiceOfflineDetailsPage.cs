@@ -578,8 +578,8 @@ namespace Procure
             {
                 if (!Cache.Instance.IsViewOnly)
                 {
-                    var InvoiceOfflineItemResult = (InvoiceDetailOfflineItem)e.Item;
-                    Navigation.PushAsync(new InvoiceDetailOfflineItemPage(InvoiceOfflineItemResult));
+                    var item = (InvoiceDetailOfflineItem)e.Item;
+                    Navigation.PushAsync(new InvoiceDetailOfflineItemPage(item));
                     MainListView.BackgroundColor = Color.Transparent;
                 }
 
@@ -805,13 +805,13 @@ namespace Procure
 
             if (ToolbarItems.Count == 0)
             {
-                ToolbarItems.Add(new ToolbarItem("Setting", "icon_settings.png", new Action(() => 
+                ToolbarItems.Add(new ToolbarItem("Setting", "icon_settings.png", () => 
                 {
                     if (MainStack.Children.Count == 2)
                         MainStack.Children.Insert(0, GetMenu());
                     else
                         MainStack.Children.RemoveAt(0);
-                }), ToolbarItemOrder.Default, 0));
+                }, ToolbarItemOrder.Default, 0));
 
                 LoadData();
             }

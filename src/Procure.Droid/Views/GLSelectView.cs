@@ -72,7 +72,7 @@ namespace Procure.Views
 					}
 					if (OnSelected != null)
 						OnSelected(glModel.GlId, glModel.Gl, glModel.Gl);
-					((Page)App.MDPage.Detail).Navigation.PopAsync();
+					App.MDPage.Detail.Navigation.PopAsync();
 					
 				});
 			};

@@ -46,8 +46,6 @@ namespace Procure
 
             }
 
-            MediaFile response;
-
             if (type == "Select a picture")
             {
                 if (!CrossMedia.Current.IsPickPhotoSupported)
@@ -61,8 +59,7 @@ namespace Procure
                     CompressionQuality = 90
                 };
 
-                response = await CrossMedia.Current.PickPhotoAsync(pickOptions);
-                file = response;
+                file = await CrossMedia.Current.PickPhotoAsync(pickOptions);
             }
             else if (type == "Take a picture")
             {
@@ -71,8 +68,7 @@ namespace Procure
                     return;
                 }
 
-                response = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { PhotoSize = PhotoSize.Medium, CompressionQuality = 90, Directory = "Procure", Name = "invoice.jpg" });
-                file = response;
+                file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { PhotoSize = PhotoSize.Medium, CompressionQuality = 90, Directory = "Procure", Name = "invoice.jpg" });
             }
 
             if (file == null)
@@ -99,7 +95,7 @@ namespace Procure
 
         StackLayout GetAttachmentsImages()
         {
-            StackLayout firstImageStack = new StackLayout
+            StackLayout attachmentsStack = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Spacing = 0,
@@ -108,12 +104,11 @@ namespace Procure
 
             Attachments.ToList().ForEach(attachment =>
             {
-                firstImageStack.Children.Add(new LineView(LineType.Horizontal));
-                StackLayout stackLayout = GetAttachmentImage(attachment);
-                firstImageStack.Children.Add(stackLayout);
+                attachmentsStack.Children.Add(new LineView(LineType.Horizontal));
+                attachmentsStack.Children.Add(GetAttachmentImage(attachment));
             });
 
-            return firstImageStack;
+            return attachmentsStack;
         }
 
         StackLayout GetAttachmentImage(AttachmentResult attachment)

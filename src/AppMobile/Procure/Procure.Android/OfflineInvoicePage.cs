@@ -78,8 +78,7 @@ namespace Procure
         private ResultList<Invoice> GetDataFromServer()
         {
             var controller = new InvoicesController();
-            var result = controller.GetResult(GetRequest());
-            return result;
+            return controller.GetResult(GetRequest());
         }
         #endregion
 
@@ -149,7 +148,7 @@ namespace Procure
 
             return pager;
         }
-        private global::Xamarin.Forms.StackLayout GetMenu()
+        private StackLayout GetMenu()
         {
             var menu = new StackLayout { BackgroundColor = Color.Transparent, Orientation = StackOrientation.Horizontal, Spacing = 0, Padding = new Thickness(5, 5, 5, 5) };
 
@@ -207,7 +206,7 @@ namespace Procure
                 HorizontalTextAlignment = TextAlignment.End
             };
 
-            var tgLbl = new Switch
+            var searchTypeSwitch = new Switch
             {
                 IsToggled = false,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
@@ -223,7 +222,7 @@ namespace Procure
 
             var searchTypeStack = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 0, Padding = 5 };
             searchTypeStack.Children.Add(itemNoLbl);
-            searchTypeStack.Children.Add(tgLbl);
+            searchTypeStack.Children.Add(searchTypeSwitch);
             searchTypeStack.Children.Add(orderNoLbl);
 
             searchBar.SearchButtonPressed += (sender, e) =>
@@ -237,7 +236,7 @@ namespace Procure
                 { onSearch(string.Empty); }
             };
 
-            tgLbl.Toggled += (sender, e) =>
+            searchTypeSwitch.Toggled += (sender, e) =>
             {
                 searchBar.Placeholder = e.Value ? "Order No" : "Invoice No";
                 SearchType = e.Value ? 1 : 0;

@@ -65,12 +65,12 @@ namespace Procure.Views
             view.Children.Add(list);
             this.Content = view;
             
-            var grid = new StackLayout { Orientation = StackOrientation.Vertical };
-            grid.VerticalOptions = LayoutOptions.FillAndExpand;
-            grid.HorizontalOptions = LayoutOptions.FillAndExpand;
-            grid.Children.Add(list);
+            var stack = new StackLayout { Orientation = StackOrientation.Vertical };
+            stack.VerticalOptions = LayoutOptions.FillAndExpand;
+            stack.HorizontalOptions = LayoutOptions.FillAndExpand;
+            stack.Children.Add(list);
 
-            return grid;
+            return stack;
         }
     }
 

@@ -87,7 +87,7 @@ namespace Procure
 				DependencyService.Get<IOpenFile>().Open(filePath, FileName);
 			};
             
-			var brows = new StackLayout
+			var buttonsRow = new StackLayout
 			{
 				Orientation = StackOrientation.Horizontal,
 				VerticalOptions = LayoutOptions.StartAndExpand,
@@ -97,7 +97,7 @@ namespace Procure
 					more
 				}
 			};
-            MainStack = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 1.2, Children = { brows, GetSpecificView() } };
+            MainStack = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 1.2, Children = { buttonsRow, GetSpecificView() } };
             return MainStack;
 		}
 
@@ -114,12 +114,11 @@ namespace Procure
 				});
 				stackLayout.Children.First().WidthRequest = StaticInfo.ScreenWidth;
 			}
-			var x = new ScrollView
+			return new ScrollView
 			{
 				HeightRequest = StaticInfo.ScreenHeight - 100,
 				Content = stackLayout
 			};
-			return x;
 		}
 
 		async void OnDismissButtonClicked(object sender, EventArgs args)

@@ -22,7 +22,7 @@ namespace Procure
                 stream.Position = 0;
 
                 return stream;
-            }); ;
+            });
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

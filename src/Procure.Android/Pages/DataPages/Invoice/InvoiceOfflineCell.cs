@@ -34,11 +34,11 @@ namespace Procure
             Label lblCode = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.CellHeading.FontSize, FontAttributes = UIStyles.CellHeading.FontAttributes, FontFamily = UIStyles.CellHeading.FontFamily };
             lblCode.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.Code));
 
-            Label lblDescription = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
-            lblDescription.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.FacilityName));
+            Label lblFacility = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
+            lblFacility.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.FacilityName));
 
-            Label lblDept = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
-            lblDept.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.VendorName));
+            Label lblVendor = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
+            lblVendor.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.VendorName));
 
             Label lblDate = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
             lblDate.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.Date));
@@ -46,10 +46,10 @@ namespace Procure
             Label lblPrice = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
             lblPrice.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.TotalString));
 
-            Label lblPriceChange = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
-            lblPriceChange.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.Status));
+            Label lblStatus = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
+            lblStatus.SetBinding(Label.TextProperty, nameof(InvoiceOfflineSearchResult.Status));
 
-            StackLayout fieldLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 5, 0), Children = { lblCode, lblPriceChange } };
+            StackLayout fieldLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 5, 0), Children = { lblCode, lblStatus } };
 
             StackLayout layoutborder = new StackLayout
             {
@@ -62,10 +62,10 @@ namespace Procure
                 Padding = 0,
             };
 
-            StackLayout descriptionLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 5, 0), Children = { lblDescription } };
-            StackLayout deptLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 0, 0), Children = { lblDept } };
+            StackLayout facilityLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 5, 0), Children = { lblFacility } };
+            StackLayout vendorLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 0, 0), Children = { lblVendor } };
 
-            var StackLayout = new StackLayout
+            var layout = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Padding = 0,
@@ -75,13 +75,13 @@ namespace Procure
                     fieldLayout,
                     new LineView(LineType.Horizontal),
                     layoutborder,
-                    descriptionLayout,
-                    deptLayout,
+                    facilityLayout,
+                    vendorLayout,
                     new LineView(LineType.Horizontal)
                 }
             };
 
-            return StackLayout;
+            return layout;
         }
     }
 }

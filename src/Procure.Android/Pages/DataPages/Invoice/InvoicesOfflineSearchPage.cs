@@ -89,9 +89,9 @@ namespace Procure
                         return GetDataFromServer().Items;
                     });
 
-                    var errorCellTemplate = new DataTemplate(typeof(InvoiceOfflineCell));
+                    var itemTemplate = new DataTemplate(typeof(InvoiceOfflineCell));
 
-                    MainListView.ItemTemplate = errorCellTemplate;
+                    MainListView.ItemTemplate = itemTemplate;
                     MainListView.HasUnevenRows = true;
                     MainListView.IsPullToRefreshEnabled = true;
                     MainListView.BindingContext = ViewData;
@@ -102,9 +102,9 @@ namespace Procure
 
                     MainListView.ItemTapped += (sender, e) =>
                     {
-                        var errorCode = (InvoiceOfflineSearchResult)e.Item;
+                        var invoice = (InvoiceOfflineSearchResult)e.Item;
 
-                        Navigation.PushAsync(new InvoiceOfflineDetailsPage(errorCode));
+                        Navigation.PushAsync(new InvoiceOfflineDetailsPage(invoice));
 
                         MainListView.BackgroundColor = Color.Transparent;
 
@@ -287,11 +287,11 @@ namespace Procure
 
         private void AddNewInvoice()
         {
-            InvoiceOfflineSearchResult errorCode = new InvoiceOfflineSearchResult
+            InvoiceOfflineSearchResult invoice = new InvoiceOfflineSearchResult
             {
                 Status = "Entry"
             };
-            Navigation.PushAsync(new InvoiceOfflineDetailsPage(errorCode));
+            Navigation.PushAsync(new InvoiceOfflineDetailsPage(invoice));
 
             MainListView.BackgroundColor = Color.Transparent;
         }

@@ -15,10 +15,10 @@ namespace Procure
         int textWidth = 200;
         int textHeight = 30;
 
-        public InvoiceDetailOfflineItemPage (InvoiceDetailOfflineItem invoice) 
+        public InvoiceDetailOfflineItemPage (InvoiceDetailOfflineItem item) 
         {
-            this.Result = invoice;
-            Cache.Instance.SelectedCode = invoice.ItemCode;
+            this.Result = item;
+            Cache.Instance.SelectedCode = item.ItemCode;
             Padding = 0;
             Title = "Items";
             PlaceHolder = new Procure.Views.PlaceHolderView(Procure.Views.PlaceHolderView.PlaceHolderType.Offline_Invoice_Detail_Item);
@@ -33,8 +33,7 @@ namespace Procure
 
         void LoadData(bool getFromserver = true)
         {
-            if (getFromserver == false) { var _ = Result; }
-            else { GetDataFromServer(); }
+            if (getFromserver) { GetDataFromServer(); }
             MainStack.Children.Remove(PlaceHolder);
             MainStack.Children.Add(GetInvoiceDetailView());
         }
@@ -157,8 +156,8 @@ namespace Procure
             var st = new StackLayout { Spacing = 5, Margin = new Thickness(0, 0, 0, 0), Orientation = StackOrientation.Vertical, VerticalOptions = LayoutOptions.StartAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand };
             st.Children.Add(GetTextFrame("Item Number", "ItemCode", UIStyles.Row));
             st.Children.Add(GetTextFrame("Item Name", "ItemName", UIStyles.AlternateRow));
-            st.Children.Add(GetComboFrame("Unit Of Measure", "UmCode", UIStyles.Row, new UOMSelectView((id, code, name) => { (App.MasterLabel as Label).Text = code; Result.UmID = id; Result.UmCode = code; }, Result.UmID)));
-            st.Children.Add(GetComboFrame("GL Code", "Gl", UIStyles.AlternateRow, new GLSelectView((id, code, name) => { (App.MasterLabel as Label).Text = code; Result.GlId = id; Result.Gl = code; }, Result, true)));
+            st.Children.Add(GetComboFrame("Unit Of Measure", "UmCode", UIStyles.Row, new UOMSelectView((id, code, name) => { App.MasterLabel.Text = code; Result.UmID = id; Result.UmCode = code; }, Result.UmID)));
+            st.Children.Add(GetComboFrame("GL Code", "Gl", UIStyles.AlternateRow, new GLSelectView((id, code, name) => { App.MasterLabel.Text = code; Result.GlId = id; Result.Gl = code; }, Result, true)));
             st.Children.Add(GetDeciamlTextFrame("Quantity", "Qty", UIStyles.Row));
             st.Children.Add(GetDeciamlTextFrame("Price", "Price", UIStyles.AlternateRow));
             st.Children.Add(GetTextFrame("Total", "TotalFormatted", UIStyles.Row));

@@ -14,10 +14,10 @@ namespace Procure.Droid
         private Context LocalContext;
         public FileOpenDialog(Context context)
         {
-            LocalContext = context as Context;
+            LocalContext = context;
         }
         public FileOpenDialog() {
-            LocalContext = Android.App.Application.Context as Context;
+            LocalContext = Android.App.Application.Context;
         }
 
         public void Open(string _filePath, string name) {
