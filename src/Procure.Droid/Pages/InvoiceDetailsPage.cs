@@ -173,7 +173,7 @@ namespace Procure
         {
             this.MainListView.ItemTapped += (sender, e) =>
              {
-                 if (Device.RuntimePlatform == "iOS")
+                 if (Device.RuntimePlatform == Device.iOS)
                  {
                      MainListView.SelectedItem = null;
 

@@ -185,7 +185,7 @@ namespace Procure.Views
 				MainButtonImage = "plus",
 				Items = new System.Collections.Generic.List<SatelliteMenuDetail>(),
 			};
-			smenu.Items.Add(new SatelliteMenuDetail((ContextMenuItem.Info)));
+			smenu.Items.Add(new SatelliteMenuDetail(ContextMenuItem.Info));
 			AddSatelliteMenu(smenu);
 		}
 

@@ -91,7 +91,7 @@ namespace Procure
                     });
 
                     var cellTemplate = new DataTemplate(typeof(InvoiceCell));
-                    MainListView.ItemTemplate = cellTemplate; ;
+                    MainListView.ItemTemplate = cellTemplate;
                     MainListView.HasUnevenRows = true;
                     MainListView.IsPullToRefreshEnabled = true;
                     MainListView.BindingContext = ViewData;
@@ -185,7 +185,7 @@ namespace Procure
 
         public StackLayout GetSearchBar(Action<string> onSearch)
         {
-            var label1 = new Label()
+            var invoiceNoLabel = new Label()
             {
                 Text = $"Invoice No ",
                 TextColor = UIStyles.Blue,
@@ -195,7 +195,7 @@ namespace Procure
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Start,
             };
-            var label2 = new Label()
+            var orderNoLabel = new Label()
             {
                 Text = $"Order No ",
                 TextColor = UIStyles.Blue,
@@ -225,9 +225,9 @@ namespace Procure
                 Padding = 5,
                 Children =
                 {
-                        label1,
+                        invoiceNoLabel,
                         switchBtn,
-                        label2
+                        orderNoLabel
                }
             };
             searchBar.SearchButtonPressed += (sender, e) =>

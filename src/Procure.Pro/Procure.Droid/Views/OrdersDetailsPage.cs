@@ -60,15 +60,15 @@ namespace Procure.Views
 
         private OrderDetailResult GetDataFromServer()
         {
-            var models = new OrderDetailsController();
-            Result = models.GetResult(new OrderRequest(Title) { OrderId = SelectedOrder.Id });
+            var controller = new OrderDetailsController();
+            Result = controller.GetResult(new OrderRequest(Title) { OrderId = SelectedOrder.Id });
             return Result;
         }
 
         private void GetDataFromServerAsync(Action<OrderDetailResult> onComplete)
         {
-            var models = new OrderDetailsController();
-            models.GetResultAsync(new OrderRequest(Title) { OrderId = SelectedOrder.Id }, (result) =>
+            var controller = new OrderDetailsController();
+            controller.GetResultAsync(new OrderRequest(Title) { OrderId = SelectedOrder.Id }, (result) =>
             {
                 Result = result;
                 onComplete(result);

@@ -15,15 +15,15 @@ namespace Procure
         {
             get
             {
-                if (BudgetPercent > decimal.Zero && BudgetPercent < new decimal(75))
+                if (BudgetPercent > decimal.Zero && BudgetPercent < 75m)
                 {
                     return Color.Green;
                 }
-                else if (BudgetPercent > new decimal(74) && BudgetPercent <= new decimal(100))
+                else if (BudgetPercent > 74m && BudgetPercent <= 100m)
                 {
                     return Color.Orange;
                 }
-                else if (BudgetPercent > new decimal(100))
+                else if (BudgetPercent > 100m)
                 {
                     return Color.Red;
                 }

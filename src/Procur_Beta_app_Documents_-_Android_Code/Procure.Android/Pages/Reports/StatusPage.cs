@@ -10,11 +10,11 @@ namespace Procure
 {
     public class TimelineView : StackLayout
     {
-        private BoxView horizontalLine;
+        private BoxView verticalLine;
 
         public TimelineView(Status status)
         {
-            horizontalLine = new BoxView
+            verticalLine = new BoxView
             {
                 Color = UIStyles.DarkYellow,
                 WidthRequest = 2,
@@ -32,7 +32,7 @@ namespace Procure
             var stack1 = new StackLayout() { Padding = 0, Spacing = 3, Orientation = StackOrientation.Vertical, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Start };
             var data = new StackLayout() { Padding = 0, Spacing = 15, Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Start };
 
-            var label = new Label()
+            var statusLabel = new Label()
             {
                 Text = status.StatusDef,
                 TextColor = UIStyles.Blue,
@@ -43,7 +43,7 @@ namespace Procure
                 VerticalTextAlignment = TextAlignment.Start
             };
 
-            var label1 = new Label()
+            var dateLabel = new Label()
             {
                 Text = status.D,
                 TextColor = UIStyles.Blue,
@@ -55,7 +55,7 @@ namespace Procure
                 VerticalTextAlignment = TextAlignment.Start
             };
 
-            var label2 = new Label()
+            var timeLabel = new Label()
             {
                 Text = status.T,
                 TextColor = UIStyles.Blue,
@@ -67,8 +67,8 @@ namespace Procure
                 VerticalTextAlignment = TextAlignment.Start
             };
 
-            var lbl1 = new Label { Text = status.StatusBy, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily, TextColor = UIStyles.Blue };
-            var lbl2 = new Label
+            var statusByLabel = new Label { Text = status.StatusBy, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily, TextColor = UIStyles.Blue };
+            var noteLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 TextColor = UIStyles.TextBase,
@@ -77,28 +77,28 @@ namespace Procure
                 FontAttributes = UIStyles.SmallText.FontAttributes,
                 FontFamily = UIStyles.SmallText.FontFamily
             };
-            var usern = new StackLayout { Orientation = StackOrientation.Horizontal, WidthRequest = StaticInfo.ScreenWidth - 40 };
-            usern.Children.Add(lbl1);
-            usern.Children.Add(label2);
-            usern.Padding = 0;
-            data.Children.Add(usern);
+            var statusByRow = new StackLayout { Orientation = StackOrientation.Horizontal, WidthRequest = StaticInfo.ScreenWidth - 40 };
+            statusByRow.Children.Add(statusByLabel);
+            statusByRow.Children.Add(timeLabel);
+            statusByRow.Padding = 0;
+            data.Children.Add(statusByRow);
 
-            var subLbl1 = new StackLayout { Orientation = StackOrientation.Horizontal, WidthRequest = StaticInfo.ScreenWidth - 40 };
-            subLbl1.Children.Add(label);
-            subLbl1.Children.Add(label1);
-            subLbl1.Padding = 0;
-            stack1.Children.Add(subLbl1);
+            var statusRow = new StackLayout { Orientation = StackOrientation.Horizontal, WidthRequest = StaticInfo.ScreenWidth - 40 };
+            statusRow.Children.Add(statusLabel);
+            statusRow.Children.Add(dateLabel);
+            statusRow.Padding = 0;
+            stack1.Children.Add(statusRow);
             stack1.Children.Add(data);
-            stack1.Children.Add(lbl2);
+            stack1.Children.Add(noteLabel);
 
             var timeLine = GetTimeLine();
 
             stack.Children.Add(timeLine);
             stack.Children.Add(stack1);
 
-            lbl2.SizeChanged += (sender, e) =>
+            noteLabel.SizeChanged += (sender, e) =>
             {
-                horizontalLine.HeightRequest = 40 + lbl2.Height;
+                verticalLine.HeightRequest = 40 + noteLabel.Height;
             };
 
             return stack;
@@ -115,7 +115,7 @@ namespace Procure
 
             iamge.Source = ImageSource.FromFile("icondot.png");
             stack.Children.Add(iamge);
-            stack.Children.Add(horizontalLine);
+            stack.Children.Add(verticalLine);
             return stack;
         }
 

@@ -8,7 +8,7 @@ namespace Procure
     {
         public GLSumDetailCell()
         {
-            Frame statusFrame = new Frame
+            Frame frame = new Frame
             {
                 Content = GetItemDetail(),
                 BorderColor = UIStyles.Borders,
@@ -16,13 +16,13 @@ namespace Procure
                 HasShadow = false,
                 Padding = 5
             };
-            statusFrame.SetBinding(Frame.BackgroundColorProperty, "BackgroundColor");
+            frame.SetBinding(Frame.BackgroundColorProperty, "BackgroundColor");
             var lay = new StackLayout
             {
                 Padding = new Thickness(5, 5, 5, 0),
                 Spacing = 0,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Children = { statusFrame }
+                Children = { frame }
             };
             View = lay;
         }

@@ -61,10 +61,10 @@ namespace Procure
 			decQty.SetBinding(BindingContextProperty, new Binding("."));
 			decQty.ValueChanged += (sender, e) =>
 			{
-				var binding = (sender as Stepper)?.BindingContext as OrderDetail;
-				if (binding == null) return;
-				qtyStepper.Value = (double)binding.Quantity;
-				qtyLabel.Text = binding.Quantity.ToString();
+				var orderDetail = (sender as Stepper)?.BindingContext as OrderDetail;
+				if (orderDetail == null) return;
+				qtyStepper.Value = (double)orderDetail.Quantity;
+				qtyLabel.Text = orderDetail.Quantity.ToString();
 			};
 
 			//GL button
@@ -102,19 +102,18 @@ namespace Procure
 			totalLabel.SetBinding(Label.TextProperty, nameof(OrderDetail.Cost));
 
 			#region Stack Layout
-			var lineView = new LineView(LineType.Vertical, 25) { HorizontalOptions = LayoutOptions.CenterAndExpand };
 
-			var row1 = new StackLayout { Padding = new Thickness(0, 5, 0, 5), Orientation = StackOrientation.Horizontal };
-			row1.Children.Add(GetViewWithLabel<Label>("GL Code", glLabel, LayoutOptions.StartAndExpand));
+			var glRow = new StackLayout { Padding = new Thickness(0, 5, 0, 5), Orientation = StackOrientation.Horizontal };
+			glRow.Children.Add(GetViewWithLabel<Label>("GL Code", glLabel, LayoutOptions.StartAndExpand));
 
-			var row2 = new StackLayout { Padding = new Thickness(0, 20, 0, 20), Orientation = StackOrientation.Horizontal };
+			var splitGlRow = new StackLayout { Padding = new Thickness(0, 20, 0, 20), Orientation = StackOrientation.Horizontal };
 			var splitGLText = new Label { Text = " Split GL", TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily };
-			row2.Children.Add(splitGLText);
+			splitGlRow.Children.Add(splitGLText);
 
 			var caretButton = new CaretButton(glButton) { IsVisible = !Cache.Instance.IsViewOnly };
-			row1.Children.Add(caretButton);
-			row1.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.ShowGL));
-			row2.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.IsSplitGL));
+			glRow.Children.Add(caretButton);
+			glRow.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.ShowGL));
+			splitGlRow.SetBinding(VisualElement.IsVisibleProperty, nameof(OrderDetail.IsSplitGL));
 			var qtyLayout = new StackLayout { Padding = new Thickness(0, 5, 0, 5), Orientation = StackOrientation.Horizontal };
 			qtyLayout.Children.Add(GetViewWithLabel<Label>("Qty", qtyLabel, LayoutOptions.StartAndExpand));
 
@@ -193,8 +192,8 @@ namespace Procure
 			priceQtyLayout.Children.Add(new LineView(LineType.Horizontal));
 			priceQtyLayout.Children.Add(qtyLayout);
 			priceQtyLayout.Children.Add(new LineView(LineType.Horizontal));
-			priceQtyLayout.Children.Add(row1);
-			priceQtyLayout.Children.Add(row2);
+			priceQtyLayout.Children.Add(glRow);
+			priceQtyLayout.Children.Add(splitGlRow);
 			priceQtyLayout.Children.Add(new LineView(LineType.Horizontal));
 			priceQtyLayout.Children.Add(statusLayout);
 			priceQtyLayout.Children.Add(new LineView(LineType.Horizontal));

@@ -20,9 +20,7 @@ namespace Procure
 			{
 				return null;
 			}
-			var jsonResult = response.ToString();
-			var result = JsonConvert.DeserializeObject<GLSumViewModel>(jsonResult);
-			return result;
+			return JsonConvert.DeserializeObject<GLSumViewModel>(response.ToString());
 		}
 	}
 }

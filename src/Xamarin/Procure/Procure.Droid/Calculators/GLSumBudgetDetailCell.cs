@@ -21,24 +21,22 @@ namespace Procure
 
             frame.SetBinding(Frame.BackgroundColorProperty, nameof(GLSumItemViewModel.BackgroundColor));
 
-            var _stackLayout = new StackLayout
+            View = new StackLayout
             {
                 Padding = new Thickness(5, 5, 5, 0),
                 Spacing = 0,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Children = { frame },
             };
-
-            View = _stackLayout;
         }
 
         protected StackLayout GetItemDetail()
         {
-            var accountcodeDesc = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.CellHeading.FontSize, FontAttributes = UIStyles.CellHeading.FontAttributes, FontFamily = UIStyles.CellHeading.FontFamily };
-            accountcodeDesc.SetBinding(Label.TextProperty, "Code");
+            var accountCodeLabel = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = UIStyles.CellHeading.FontSize, FontAttributes = UIStyles.CellHeading.FontAttributes, FontFamily = UIStyles.CellHeading.FontFamily };
+            accountCodeLabel.SetBinding(Label.TextProperty, "Code");
 
-            var accountCode = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = UIStyles.CellHeading.FontSize, FontAttributes = UIStyles.CellHeading.FontAttributes, FontFamily = UIStyles.CellHeading.FontFamily };
-            accountCode.SetBinding(Label.TextProperty, "Name");
+            var accountNameLabel = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = UIStyles.CellHeading.FontSize, FontAttributes = UIStyles.CellHeading.FontAttributes, FontFamily = UIStyles.CellHeading.FontFamily };
+            accountNameLabel.SetBinding(Label.TextProperty, "Name");
 
             var facilityLabel = GetDetailLabel();
             facilityLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
@@ -96,8 +94,8 @@ namespace Procure
                 Padding = 0,
                 Children =
                 {
-                    accountcodeDesc,
-                    accountCode
+                    accountCodeLabel,
+                    accountNameLabel
                 }
             };
 
@@ -118,7 +116,7 @@ namespace Procure
                 Padding = 0
             };
 
-            var taxStackLayout = new StackLayout()
+            var sacRowStackLayout = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal,
                 Padding = 0
@@ -150,7 +148,7 @@ namespace Procure
                 itemLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.ItemAmt));
 
                 var taxLabel = GetBoldDetailLabel();
-                var taxStackLayouts = GetViewWithLabel("Tax", taxLabel, LayoutOptions.EndAndExpand);
+                var taxStackLayout = GetViewWithLabel("Tax", taxLabel, LayoutOptions.EndAndExpand);
                 taxLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.Tax));
 
                 var sacLabel = GetBoldDetailLabel();
@@ -162,13 +160,13 @@ namespace Procure
                 sacTaxLabel.SetBinding(Label.TextProperty, nameof(GLSumItemViewModel.SacTax));
 
                 invoiceStackLayout.Children.Add(itemAmtStackLayout);
-                invoiceStackLayout.Children.Add(taxStackLayouts);
+                invoiceStackLayout.Children.Add(taxStackLayout);
                 verticalStacklayout.Children.Add(invoiceStackLayout);
                 verticalStacklayout.Children.Add(new LineView(LineType.Horizontal, 0)); //Line
 
-                taxStackLayout.Children.Add(sacStackLayout);
-                taxStackLayout.Children.Add(sacTaxStackLayout);
-                verticalStacklayout.Children.Add(taxStackLayout);
+                sacRowStackLayout.Children.Add(sacStackLayout);
+                sacRowStackLayout.Children.Add(sacTaxStackLayout);
+                verticalStacklayout.Children.Add(sacRowStackLayout);
                 verticalStacklayout.Children.Add(new LineView(LineType.Horizontal, 0)); //Line
             }
             verticalStacklayout.Children.Add(budgetPieChartStakLayout);

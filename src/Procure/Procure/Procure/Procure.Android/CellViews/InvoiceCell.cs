@@ -14,7 +14,7 @@ namespace Procure
 		{
             var cell = new Frame
             {
-                Content = CreateOrderLayout(),
+                Content = CreateInvoiceLayout(),
                 HeightRequest = 300,
                 BorderColor = UIStyles.Borders,
                 HasShadow = false,
@@ -34,7 +34,7 @@ namespace Procure
             };
 		}
 
-        static StackLayout CreateOrderLayout()
+        static StackLayout CreateInvoiceLayout()
         {
             //Common
             var orderNamelabel = new Label { TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -88,11 +88,11 @@ namespace Procure
             var orderLbl = GetDetailLabel();
             orderLbl.SetBinding(Label.TextProperty, "Order");
 
-            var dateLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0,0,5,0),
+            var headerLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0,0,5,0),
                 Children = {orderNamelabel, totalPricelabel}
             };
 
-            var dateLayout1 = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 5, 0),
+            var vendorLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 5, 0),
                 Children = {vendorlabel}
             };
             var locationLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0, 0, 0, 0),
@@ -109,10 +109,10 @@ namespace Procure
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
             Enum.GetNames(typeof(ReceivingStatusType)).ToList()
-            .ForEach((Action<string>)((name) =>
+            .ForEach((name) =>
             {
                 statusPicker.Items.Add(name.Replace("_", " "));
-            }));
+            });
 
             statusPicker.SetBinding(Picker.SelectedIndexProperty, "Status");
             statusPicker.IsEnabled = !Cache.Instance.IsViewOnly;
@@ -175,13 +175,13 @@ namespace Procure
                 Padding = 0,
                 Children =
                 {
-                    dateLayout,
+                    headerLayout,
                     new StackLayout {Padding = 0, Orientation =StackOrientation.Horizontal,
                     Children = {GetViewWithLabel("Order",orderLbl, LayoutOptions.StartAndExpand),GetViewWithLabel("Sac",sacLbl, LayoutOptions.EndAndExpand)}},
                     new LineView(LineType.Horizontal),
                     statuslayoutL,
                     locationLayout,
-                    dateLayout1,
+                    vendorLayout,
                     new LineView(LineType.Horizontal),
                     reqLayout,
                     new LineView(LineType.Horizontal),

@@ -68,7 +68,7 @@ namespace Procure
                 FontFamily = UIStyles.SmallText.FontFamily
             };
 
-            var totalLabel = new Label
+            var priceLabel = new Label
             {
                 TextColor = UIStyles.Blue,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -130,11 +130,10 @@ namespace Procure
             quantityLabel.SetBinding(Label.TextProperty, "Quantity");
             itemLabel.SetBinding(Label.TextProperty, "ItemName");
             itemNoLabel.SetBinding(Label.TextProperty, "ItemNo");
-            totalLabel.SetBinding(Label.TextProperty, "Price");
+            priceLabel.SetBinding(Label.TextProperty, "Price");
             glLabel.SetBinding(Label.TextProperty, "Gl");
             costLabel.SetBinding(Label.TextProperty, "Cost");
             taxLabel.SetBinding(Label.TextProperty, "Tax");
-            var splitGL = new LineView(LineType.Vertical, 25).Apply(x => { x.HorizontalOptions = LayoutOptions.CenterAndExpand; });
             var caretButtons = new CaretButton(changeButton)
             {
                 IsVisible = !Cache.Instance.IsViewOnly
@@ -186,7 +185,7 @@ namespace Procure
                         Orientation = StackOrientation.Horizontal,
                         Children =
                         {
-                            GetViewWithLabel<Label>("Price/Unit", totalLabel,LayoutOptions.StartAndExpand),
+                            GetViewWithLabel<Label>("Price/Unit", priceLabel,LayoutOptions.StartAndExpand),
                             GetViewWithLabel<Label>("Qty", quantityLabel,LayoutOptions.EndAndExpand)
                         }
                     },
