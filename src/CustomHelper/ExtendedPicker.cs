@@ -16,7 +16,7 @@ namespace Procure
         {
             get
             {
-                return (Font)GetValue(FontProperty); ;
+                return (Font)GetValue(FontProperty);
             }
             set
             {

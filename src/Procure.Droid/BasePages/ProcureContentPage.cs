@@ -95,12 +95,11 @@ namespace Procure
 
         public bool ShowDialogAsync(string message = "Hang tight, Procure is trying to connect.", string messageType = "Info", Action onDismiss = null)
         {
-            bool result = false;
             if (onDismiss == null) { onDismiss = () => { }; }
 
             _dialogService.ShowOkDialogAsync(message, onDismiss);
 
-            return result;
+            return false;
         }
 
         public void ShowLoading(string text, Action action)
@@ -133,12 +132,12 @@ namespace Procure
             switch (selected)
             {
                 case "Logout":
-                    var rest1 = new LogoutController();
+                    var controller = new LogoutController();
                     var request = new LogoutRequest
                     {
                         AccessToken = Cache.Instance.AccessToken
                     };
-                    rest1.PostAsync(request, (response) => { });
+                    controller.PostAsync(request, (response) => { });
 
                     Device.BeginInvokeOnMainThread(() =>
                     {

@@ -17,7 +17,7 @@ namespace Procure
 
 		StackLayout GetDataStringByMonths(List<ArrayOfGraphResultG> graphResults, bool isOrder)
 		{
-			var dataStringByMonths = graphResults.Where(graph => graph.C == (isOrder ? "0" : "1")).GroupBy(graph => graph.D).Select(newGroup => newGroup);
+			var dataStringByMonths = graphResults.Where(graph => graph.C == (isOrder ? "0" : "1")).GroupBy(graph => graph.D);
 
 			StackLayout allPiechartStack = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 5, Padding = new Thickness(5, 10, 5, 5) };
 

@@ -90,7 +90,7 @@ namespace Procure.Droid
             if (App.RemoveSatelliteMenu != null && pageName == Name) {
                 if (App.SatelliteMenuButton != null) {
                     App.SatelliteMenuButton.Close();
-                    menuItems.RemoveAll(o => o == o);
+                    menuItems.Clear();
                 }
                 App.RemoveSatelliteMenu();
             }
