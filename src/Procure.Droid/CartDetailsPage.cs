@@ -84,8 +84,7 @@ namespace Procure.Views
 				Padding = new Thickness(5, 5, 5, 5)
 			};
 
-			var pager = GetPager();
-			messageView.Children.Add(pager);
+			messageView.Children.Add(GetPager());
 
 			var mainLayout = new StackLayout
 			{
@@ -143,8 +142,7 @@ namespace Procure.Views
 		{
 			ViewData = new ListViewModel<CartDetailsLiteViewModel>(cartDetailResult.Details.ToList(), (args) => 
 			{
-				var oldCartResult = GetDataFromServer();
-				return oldCartResult.Details.ToList();
+				return GetDataFromServer().Details.ToList();
 			});
 
 			var itemTemplate = new DataTemplate(typeof(CartDetailCell));
@@ -186,7 +184,7 @@ namespace Procure.Views
                     MainListView.SelectedItem = null;
             };
 
-			var buy = new Button()
+			var approvalSummaryButton = new Button()
 			{
 				HeightRequest = Util.OnPlatform(25, 40, 40),
 				Text = SelectedCart.Code + " Requires Approval",
@@ -197,12 +195,12 @@ namespace Procure.Views
 				FontFamily	= UIStyles.CellHeading.FontFamily,
 				
 			};
-            var buttonView = new CaretButton(buy)
+            var buttonView = new CaretButton(approvalSummaryButton)
             {
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 Padding = new Thickness(0, Util.OnPlatform(10,0,0), 10, 0),
             };
-			buy.Clicked += (sender, e) =>
+			approvalSummaryButton.Clicked += (sender, e) =>
 			{
 			};
 

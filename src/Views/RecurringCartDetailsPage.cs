@@ -95,9 +95,7 @@ namespace Procure.Views
                 Padding = new Thickness(5, 5, 5, 5)
             };
 
-            Pager pager = GetPager();
-
-            content.Children.Add(pager);
+            content.Children.Add(GetPager());
 
             StackLayout heading = new StackLayout
             {
@@ -151,7 +149,7 @@ namespace Procure.Views
         {
             MainListView.ItemTapped += (sender, e) =>
             {
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     MainListView.SelectedItem = null;
                 }
@@ -292,8 +290,7 @@ namespace Procure.Views
 
                 case ContextMenuItem.Info:
                     {
-                        InfoView view = new InfoView(() => MainStack.Children.RemoveAt(0));
-                        MainStack.Children.Insert(0, view);
+                        MainStack.Children.Insert(0, new InfoView(() => MainStack.Children.RemoveAt(0)));
                         break;
                     }
 

@@ -301,7 +301,7 @@ namespace Procure
 
 
 
-            Label inStockLabel1 = new Label
+            Label facilityTitle = new Label
             {
                 Text = "Facility:",
                 TextColor = UIStyles.Blue,
@@ -329,13 +329,13 @@ namespace Procure
 
             selectedFacility.SetBinding(Label.TextProperty, "Name");
 
-            TapGestureRecognizer ChangeSelectedFacilty = new TapGestureRecognizer();
-            ChangeSelectedFacilty.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-            ChangeSelectedFacilty.Tapped += (s, e) =>
+            TapGestureRecognizer selectFacilityTap = new TapGestureRecognizer();
+            selectFacilityTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+            selectFacilityTap.Tapped += (s, e) =>
             {
                 App.MasterLabel = selectedFacility;
-                var sender = ((TappedEventArgs)e).Parameter as FacilityResult;
-                if (sender != null)
+                var tappedFacility = ((TappedEventArgs)e).Parameter as FacilityResult;
+                if (tappedFacility != null)
                 {
 
                     Device.BeginInvokeOnMainThread(() =>
@@ -356,16 +356,16 @@ namespace Procure
                 }
 
             };
-            selectedFacility.GestureRecognizers.Add(ChangeSelectedFacilty);
+            selectedFacility.GestureRecognizers.Add(selectFacilityTap);
 
 
-            StackLayout inStockStackLayout1 = new StackLayout
+            StackLayout selectedFacilityStack = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Padding = new Thickness(5, 0, 0, 0),
                 Children =
                         {
-                            inStockLabel1,
+                            facilityTitle,
                             selectedFacility
                         }
             };
@@ -381,7 +381,7 @@ namespace Procure
                     new LineView(LineType.Horizontal),
                     searchBar,
                     new LineView(LineType.Horizontal),
-                    inStockStackLayout1,
+                    selectedFacilityStack,
                     new LineView(LineType.Horizontal),
                 }
             };

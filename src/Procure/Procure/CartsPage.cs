@@ -167,8 +167,7 @@ namespace Procure
                 Padding = new Thickness(5, 5, 5, 5)
             };
 
-            var page = GetPager();
-            layout.Children.Add(page);
+            layout.Children.Add(GetPager());
 
             var sl = new StackLayout
             {

@@ -55,7 +55,7 @@ namespace Procure.Views
             {
                 R1 = SelectedCart.Reference1,
                 R2 = SelectedCart.Reference2,
-                Action = 22,
+                Action = (int)Reponses.Statuses.CartOrder,
                 CartId=SelectedCart.ID,
                 Details=string.Empty,
                 FutureDate = DateTime.Now.Date,
@@ -215,7 +215,7 @@ namespace Procure.Views
                 };
 
                 selectedDate.SetBinding(Label.TextProperty, nameof(CheckoutViewModel.VendorDeliveryCutoffTime));
-                var contactPicker = new Picker
+                var deliveryDatePicker = new Picker
                 {
                     Title= "Delivery Date",
                     ItemsSource=Result.Schedules,
@@ -226,8 +226,8 @@ namespace Procure.Views
                     FontFamily = UIStyles.SmallText.FontFamily,
                     BindingContext = CartUpdateRequest
                 };
-                contactPicker.SetBinding(Picker.ItemsSourceProperty, "DeliveryDate");
-                contactPicker.SelectedIndexChanged += (sender, args) => CartUpdateRequest.DeliveryDate = Result.Schedules[contactPicker.SelectedIndex];
+                deliveryDatePicker.SetBinding(Picker.ItemsSourceProperty, "DeliveryDate");
+                deliveryDatePicker.SelectedIndexChanged += (sender, args) => CartUpdateRequest.DeliveryDate = Result.Schedules[deliveryDatePicker.SelectedIndex];
 
                 StackLayout cutoffDateLine = new StackLayout
                 {
@@ -245,7 +245,7 @@ namespace Procure.Views
                     Orientation = StackOrientation.Horizontal,
                     HeightRequest = OnPlatform(ios: 55, android: 60, winphone: 55),
                     Children = {
-                        GetViewWithBoldLabel<Picker>("Delivery Date", contactPicker, LayoutOptions.StartAndExpand),
+                        GetViewWithBoldLabel<Picker>("Delivery Date", deliveryDatePicker, LayoutOptions.StartAndExpand),
                         new Image{ Source=ImageSource.FromFile("caret.png"),HorizontalOptions=LayoutOptions.EndAndExpand, IsVisible = !Cache.Instance.IsViewOnly, Aspect=Aspect.AspectFit}
                     }
                 };
@@ -267,7 +267,7 @@ namespace Procure.Views
                 };
 
                 selectedDate.SetBinding(Label.TextProperty, "AltShipID");
-                var contactPicker = new Picker
+                var altShipPicker = new Picker
                 {
                     Title = "Alternate Ship To",
                     ItemsSource = Result.AltShip,
@@ -279,10 +279,8 @@ namespace Procure.Views
                     BindingContext = CartUpdateRequest
                 };
 
-                contactPicker.ItemDisplayBinding = new Binding("CodeName");
-                contactPicker.SetBinding(Picker.ItemsSourceProperty, "AltShipID");
-
-                var altShipPicker = contactPicker;
+                altShipPicker.ItemDisplayBinding = new Binding("CodeName");
+                altShipPicker.SetBinding(Picker.ItemsSourceProperty, "AltShipID");
                 altShipPicker.SelectedItem = Result.AltShip[0];
 
                 altShipPicker.SelectedIndexChanged += (sender, args) =>
@@ -291,18 +289,18 @@ namespace Procure.Views
                     CartUpdateRequest.AltShipID = selectedItem.ID;
                 };
 
-                StackLayout deliveryDateLine = new StackLayout
+                StackLayout altShipLine = new StackLayout
                 {
                     Padding = new Thickness(5, 5, 5, 5),
                     Orientation = StackOrientation.Horizontal,
                     HeightRequest = OnPlatform(ios: 55, android: 60, winphone: 55),
                     Children = {
-                        GetViewWithBoldLabel<Picker>("Alt Ship To", contactPicker, LayoutOptions.StartAndExpand),
+                        GetViewWithBoldLabel<Picker>("Alt Ship To", altShipPicker, LayoutOptions.StartAndExpand),
                         new Image{ Source=ImageSource.FromFile("caret.png"),HorizontalOptions=LayoutOptions.EndAndExpand, IsVisible = !Cache.Instance.IsViewOnly, Aspect=Aspect.AspectFit}
                     }
                 };
 
-                labelStk.Children.Add (deliveryDateLine);
+                labelStk.Children.Add (altShipLine);
             }               
                
             labelStk.Children.Add (new LineView(LineType.Horizontal, 0, false));

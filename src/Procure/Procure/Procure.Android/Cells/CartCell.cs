@@ -7,7 +7,7 @@ namespace Procure
 	{
 		public CartCell()
 		{
-			var grid = new Frame
+			var cellFrame = new Frame
 			{
 				Content = CreateCartLayout(),
 				HeightRequest = 70,
@@ -16,11 +16,11 @@ namespace Procure
 				Padding = 5
 			};
 
-			grid.SetBinding(Frame.BackgroundColorProperty, "BackgroundColor");
+			cellFrame.SetBinding(Frame.BackgroundColorProperty, "BackgroundColor");
 
 			var rootLayout = new StackLayout
 			{
-				Children = {grid},
+				Children = {cellFrame},
                 Padding = new Thickness(5,5,5,0),
                 Spacing = 0,
                 VerticalOptions = LayoutOptions.CenterAndExpand,

@@ -18,7 +18,7 @@ namespace Procure
         }
         public CartDetailCell()
         {
-            var grid = new Frame
+            var cellFrame = new Frame
             {
 				Content = GetProductDetail(),
 				BorderColor = UIStyles.Borders,
@@ -27,11 +27,11 @@ namespace Procure
                 Padding = 5
             };
 
-            grid.SetBinding(Frame.BackgroundColorProperty, "BackgroundColor");
+            cellFrame.SetBinding(Frame.BackgroundColorProperty, "BackgroundColor");
 
             var rootLayout = new StackLayout
             {
-                Children = { grid },
+                Children = { cellFrame },
                 Padding = new Thickness(FORMS_UTILS.FIVE, FORMS_UTILS.FIVE, FORMS_UTILS.FIVE, 0),
                 Spacing = 0,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -109,15 +109,15 @@ namespace Procure
 			var glBox = new StackLayout { Padding = new Thickness(0, 5, 0, 5), Orientation = StackOrientation.Horizontal };
             glBox.Children.Add(GetViewWithLabel<Label>("GL Code", glLabel, LayoutOptions.StartAndExpand));
 
-			var changeGL = new StackLayout { Padding = new Thickness(0, 20, 0, 20), Orientation = StackOrientation.Horizontal };
-			changeGL.Children.Add(new Label { Text = " Split GL", TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily });
+			var splitGlBox = new StackLayout { Padding = new Thickness(0, 20, 0, 20), Orientation = StackOrientation.Horizontal };
+			splitGlBox.Children.Add(new Label { Text = " Split GL", TextColor = UIStyles.Blue, HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand, FontSize = UIStyles.SmallText.FontSize, FontAttributes = UIStyles.SmallText.FontAttributes, FontFamily = UIStyles.SmallText.FontFamily });
 
 			var changeGlButtonWithImage = new CaretButton(changeGlButton) { IsVisible = !Cache.Instance.IsViewOnly };
 
 			glBox.Children.Add(changeGlButtonWithImage);
 
 			glBox.SetBinding(VisualElement.IsVisibleProperty, "ShowGL");
-			changeGL.SetBinding(VisualElement.IsVisibleProperty, "IsSplitGL");
+			splitGlBox.SetBinding(VisualElement.IsVisibleProperty, "IsSplitGL");
 
 			var qtyBox = new StackLayout { Padding = new Thickness(0, 5, 0, 5), Orientation = StackOrientation.Horizontal };
 			qtyBox.Children.Add(GetViewWithLabel<Label>("Qty", qtyLabel, LayoutOptions.StartAndExpand));
@@ -151,15 +151,15 @@ namespace Procure
 			chart.Series[0].SetBinding(ChartSeries.ItemsSourceProperty, "Data");
 			chart.SetBinding(VisualElement.OpacityProperty, "BudgetOpacity");
 
-			var qtyBoxWithImage = new CaretButton(glSumButton);
+			var glSumButtonWithImage = new CaretButton(glSumButton);
 
-			var glBoxWithImage = new StackLayout { Padding = new Thickness(0, 5, 0, 5),Margin = new Thickness(0, 0, 0, 0), Orientation = StackOrientation.Horizontal, Children = { chart ,qtyBoxWithImage } };
+			var glSumBox = new StackLayout { Padding = new Thickness(0, 5, 0, 5),Margin = new Thickness(0, 0, 0, 0), Orientation = StackOrientation.Horizontal, Children = { chart ,glSumButtonWithImage } };
 			var tap = new TapGestureRecognizer();
 			tap.Tapped += (sender, e) =>
 				{
 					Device.BeginInvokeOnMainThread(() => App.MDPage.Detail.Navigation.PushAsync(new GLSumPage(Requests.GLSumType.Cart, Cache.Instance.SelectedID)));
 				};
-			glBoxWithImage.GestureRecognizers.Add(tap);
+			glSumBox.GestureRecognizers.Add(tap);
 
 			glSumButton.Clicked += (sender, e) =>
 				{
@@ -180,9 +180,9 @@ namespace Procure
 					qtyBox,
 					new LineView(LineType.Horizontal),
 					glBox,
-					changeGL,
+					splitGlBox,
 					new LineView(LineType.Horizontal),
-					glBoxWithImage
+					glSumBox
 				}
 			};
 
